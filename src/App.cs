@@ -1,0 +1,14 @@
+using System;
+
+
+namespace MailServer
+{
+    public class App : Code.UserPageBaseClass
+    {
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            Response.Redirect("~/WebMail.aspx");
+        }
+    }
+}
