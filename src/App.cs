@@ -3,7 +3,7 @@ using System;
 
 namespace MailServer
 {
-    public class App : Code.UserPageBaseClass
+    public class App : UserPageBaseClass
     {
 
         protected void Page_Load(object sender, EventArgs e)

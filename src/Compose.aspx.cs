@@ -6,7 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using PublicFunctions;
-using CustomizedWCFLogic.ServiceFactory.WebMailEngine;
+using static CustomizedWCFLogic.ServiceFactory.WebMailEngine;
 
 namespace MailServer
 {

@@ -14,4 +14,8 @@ namespace MailServer
         [OperationContract()]
         string Verify(string UserDataDictionary);
     }
+
+    public interface ILicenseWebServiceEntryChannel : ILicenseWebServiceEntry, IClientChannel
+    {
+    }
 }

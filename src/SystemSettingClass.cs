@@ -20,8 +20,9 @@ namespace MailServer
         /// <summary>
         /// 验证client的请求是否有效
         /// </summary>
-        public static bool IsValidRequest(string TimeStamp, string VerifyCode, ref AjaxResultModel AjaxResultObject)
+        public static bool IsValidRequest(string TimeStamp, string VerifyCode, out AjaxResultModel AjaxResultObject)
         {
+            AjaxResultObject = new AjaxResultModel();
             bool _isvalid = (MD5.MD5Data(PublicFunctions.PublicSetting.MD5String + TimeStamp) == VerifyCode);
             if (!_isvalid)
             {

@@ -1,4 +1,4 @@
-using CustomizedWCFLogic.ProjectSetting;
+using static CustomizedWCFLogic.ProjectSetting;
 using PublicFunctions;
 using PublicFunctions.CopyRight;
 

@@ -63,7 +63,7 @@ namespace MailServer
 
             try
             {
-                EndpointAddress remoteurl = new EndpointAddress("http://www.license.example/LicenseWebService/LicenseWebService.svc");
+                EndpointAddress remoteurl = new EndpointAddress(ConfigurationManager.AppSettings["LicenseWebServiceURL"]);
                 BasicHttpBinding bh = new BasicHttpBinding();
                 bh.ReceiveTimeout = new TimeSpan(0, PublicFunctions.ConvertData.ConvertInt(ConfigurationManager.AppSettings["BlindSetting_ReceiveTimeout"]), 0);
                 bh.SendTimeout = new TimeSpan(0, PublicFunctions.ConvertData.ConvertInt(ConfigurationManager.AppSettings["BlindSetting_SendTimeout"]), 0);

@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 
 using PublicFunctions;
 using PublicFunctions.MailServer;
-using PublicFunctions.MailServer.Request;
 using PublicFunctions.MailServer.Message;
 
 using MailServer.MasterPage;

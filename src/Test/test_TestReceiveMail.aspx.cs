@@ -8,7 +8,6 @@ using System.Web.Configuration;
 using System.Net.Mail;
 using MailServer.Test;
 using PublicFunctions;
-using PublicFunctions.MailClient;
 using CustomizedWCFLogic;
 using PublicADONET;
 

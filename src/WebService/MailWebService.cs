@@ -7,7 +7,6 @@ using System.Web.Services;
 using System.Data;
 
 using PublicFunctions;
-using PublicFunctions.MailServer.Request;
 
 
 using PublicADONET;

@@ -11,7 +11,7 @@ namespace MailServer.Ajax.ServiceFactory
             AjaxResultModel resultModel = new AjaxResultModel();
             if (this.UserInfo != null && this.UserInfo.IsLoggin)
             {
-                resultModel = WebMailEngine.CheckNewMessage(this.UserInfo);
+                resultModel = CustomizedWCFLogic.ServiceFactory.WebMailEngine.CheckNewMessage(this.UserInfo);
             }
             else
             {

@@ -10,7 +10,7 @@ namespace MailServer.Ajax.ServiceFactory
         protected void Page_Load(object sender, EventArgs e)
         {
             string keyword = PublicFunctions.PublicFunctions.GetClientData("term", FormActionEnum.Request_QueryString, true);
-            List<string> resultList = WebMailEngine.GetSuggestionEmailAddressList(this.UserInfo, keyword);
+            List<string> resultList = CustomizedWCFLogic.ServiceFactory.WebMailEngine.GetSuggestionEmailAddressList(this.UserInfo, keyword);
             Response.Write(Serializer.SerializeJSON(resultList));
         }
     }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using PublicFunctions;
-using MailServer.Code;
 using Newtonsoft.Json;
 using System.Data;
 using PublicFunctions.MailServer.Message;
@@ -319,7 +318,7 @@ namespace MailServer.Ajax.ServiceFactory
                         DataTable dt = null;
                         int DataCount = 0;
                         AjaxResultObject.IsSuccess = true;
-                        AjaxResultObject.Result = WebMailEngineLogic.GetEmailHistory(UserInfo.UserGuid, EmailAddress, MessageType, PageNo, 10, ref DataCount, ref dt);
+                        AjaxResultObject.Result = WebMailEngineLogic.GetEmailHistory(UserInfo.UserGuid, EmailAddress, MessageType, PageNo, 10, out DataCount, out dt);
                     }
                     #endregion
 

@@ -5,11 +5,9 @@ using PublicFunctions;
 using PublicFunctions.MailServer.Message;
 using PublicFunctions.Communication;
 
-using MailServer.Code;
 using System.Web.UI.WebControls;
 using PublicFunctions.Button;
 
-using PublicFunctions.MailServer.Account;
 using System.Net.Sockets;
 
 namespace MailServer.Ajax.User

@@ -4,11 +4,8 @@ using System.Web.UI;
 
 using PublicFunctions;
 
-using PublicFunctions.DBHelper.SQLBuilder;
-using PublicFunctions.DBHelper.SQLBuilder.Parameters;
 
 using PublicFunctions.MailServer.Message;
-using MailServer.Code;
 using PublicADONET;
 using PublicFunctions.Communication;
 

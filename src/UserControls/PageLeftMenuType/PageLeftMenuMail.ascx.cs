@@ -5,7 +5,7 @@ using System.Web.UI.WebControls;
 
 using PublicFunctions;
 
-using CustomizedWCFLogic.ProjectSetting;
+using static CustomizedWCFLogic.ProjectSetting;
 using CustomizedWCFLogic.ServiceFactory;
 
 namespace MailServer.UserControls.PageLeftMenuType
