@@ -131,6 +131,36 @@ namespace CustomizedWCFLogic.ServiceFactory
         }
 
         /// <summary>
+        /// 邮件列表的查询条件（用户、文件夹或标签、关键字），参数写入 Parameters；列表按 MailListOrder 排序
+        /// </summary>
+        internal static string MailListWhere(WebMailEngineParameterClass WebMailEngineParameter, Dictionary<string, object> Parameters)
+        {
+            Parameters["@UserGuid"] = WebMailEngineParameter.UserGuid;
+            string where = "UserGuid=@UserGuid";
+            if (!Check.IsNull(WebMailEngineParameter.Tag))
+            {
+                Parameters["@Tag"] = WebMailEngineParameter.Tag;
+                where += " and MailGuid in (select MailGuid from MailTagList where UserGuid=@UserGuid and TagName=@Tag)";
+            }
+            else
+            {
+                Parameters["@Folder"] = WebMailEngineParameter.Folder;
+                where += " and Folder=@Folder";
+            }
+            if (!Check.IsNull(WebMailEngineParameter.Keyword))
+            {
+                Parameters["@Keyword"] = "%" + WebMailEngineParameter.Keyword + "%";
+                where += " and (Subject like @Keyword or MailFrom like @Keyword or FromAddress like @Keyword or MailTo like @Keyword or HTMLBody like @Keyword)";
+            }
+            return where;
+        }
+
+        /// <summary>
+        /// 邮件列表的排序（新邮件在前）；RowIndex 是邮件在此排序中从 1 开始的序号
+        /// </summary>
+        internal const string MailListOrder = " order by Date desc, ID desc";
+
+        /// <summary>
         /// HTML 编码
         /// </summary>
         internal static string Html(string Text)
