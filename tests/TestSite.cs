@@ -193,6 +193,37 @@ namespace MailServer.Tests
         }
 
         /// <summary>
+        /// 在授权检查之后运行页面自身的 Page_Load（当前请求由 Request 设置），返回页面写出的内容
+        /// </summary>
+        public static string Load(System.Web.UI.Page page, UserInfoModel user = null)
+        {
+            HttpContext context = HttpContext.Current;
+            foreach (System.Reflection.FieldInfo field in typeof(System.Web.UI.Page).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+            {
+                object value = field.FieldType == typeof(HttpContext) ? context : field.FieldType == typeof(HttpResponse) ? context.Response : field.FieldType == typeof(HttpRequest) ? (object)context.Request : null;
+                if (value != null)
+                {
+                    field.SetValue(page, value);
+                }
+            }
+            if (page is UserPageBaseClass)
+            {
+                ((UserPageBaseClass)page).CheckUserObject = new CheckUserClass();
+                ((UserPageBaseClass)page).UserInfo = user ?? new UserInfoModel();
+            }
+            try
+            {
+                page.GetType().GetMethod("Page_Load", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).Invoke(page, new object[] { page, EventArgs.Empty });
+            }
+            catch (System.Reflection.TargetInvocationException ex) when (ex.InnerException is ThreadAbortException)
+            {
+                Thread.ResetAbort();
+            }
+            context.Response.Flush();
+            return ((TestWorkerRequest)((IServiceProvider)context).GetService(typeof(HttpWorkerRequest))).Body;
+        }
+
+        /// <summary>
         /// 经 ASP.NET 管道请求页面，返回响应
         /// </summary>
         public static TestWorkerRequest Page(string page, string query = "", Dictionary<string, string> form = null, UserInfoModel user = null, Dictionary<string, byte[]> files = null, string remoteAddress = "127.0.0.1")
