@@ -24,13 +24,20 @@ namespace MailServer.Tests
 
         static TestSite()
         {
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(repo, "src", "App_Data", "ApplicationSetting.sql")))
+            Repo = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(Repo, "src", "App_Data", "ApplicationSetting.sql")))
             {
-                repo = Path.GetDirectoryName(repo.TrimEnd('/'));
+                Repo = Path.GetDirectoryName(Repo.TrimEnd('/'));
             }
+            Host = CreateHost();
+        }
+
+        private static readonly string Repo;
+
+        private static SiteHost CreateHost()
+        {
             string site = Path.Combine(Path.GetTempPath(), "mailserver-tests-" + Guid.NewGuid().ToString("N"));
-            string src = Path.Combine(repo, "src");
+            string src = Path.Combine(Repo, "src");
             foreach (string file in Directory.GetFiles(src, "*", SearchOption.AllDirectories))
             {
                 string relative = file.Substring(src.Length + 1);
@@ -48,8 +55,43 @@ namespace MailServer.Tests
             }
             Directory.CreateDirectory(Path.Combine(site, "App_Data"));
             CreateDatabase(Path.Combine(site, "App_Data", "ApplicationSetting.db"), Path.Combine(src, "App_Data", "ApplicationSetting.sql"));
-            CreateDatabase(Path.Combine(site, "App_Data", "CRM.db"), Path.Combine(repo, "stubs", "CRM.sql"));
-            Host = (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", site);
+            CreateDatabase(Path.Combine(site, "App_Data", "CRM.db"), Path.Combine(Repo, "stubs", "CRM.sql"));
+            return (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", site);
+        }
+
+        /// <summary>
+        /// 确保授权服务替身在运行（web.config 的 LicenseWebServiceURL 指向它）：没有时用 start.sh 启动站点，测试进程结束时停止
+        /// </summary>
+        public static void StartLicenseServer()
+        {
+            if (licenseServer != null || Answers())
+            {
+                return;
+            }
+            licenseServer = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("bash", Path.Combine(Repo, "start.sh")) { UseShellExecute = false, RedirectStandardOutput = true });
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => System.Diagnostics.Process.Start("kill", "-TERM " + licenseServer.Id).WaitForExit();
+            for (int i = 0; i < 120 && !Answers(); i++)
+            {
+                Thread.Sleep(1000);
+            }
+        }
+
+        private static System.Diagnostics.Process licenseServer;
+
+        private static bool Answers()
+        {
+            try
+            {
+                using (System.Net.WebClient client = new System.Net.WebClient())
+                {
+                    client.DownloadString("http://127.0.0.1:8080/LicenseWebService/LicenseWebService.svc");
+                    return true;
+                }
+            }
+            catch (System.Net.WebException)
+            {
+                return false;
+            }
         }
 
         private static void CreateDatabase(string file, string schema)
@@ -65,11 +107,11 @@ namespace MailServer.Tests
         }
 
         /// <summary>
-        /// 在站点的应用程序域中运行测试（test 不能捕获外部变量）
+        /// 在站点的应用程序域中运行测试（test 不能捕获外部变量）；isolated 时用一个新的站点副本（测试会改写 web.config 时）
         /// </summary>
-        public static void Run(Action test)
+        public static void Run(Action test, bool isolated = false)
         {
-            string error = Host.Invoke(test);
+            string error = (isolated ? CreateHost() : Host).Invoke(test);
             if (error != null)
             {
                 throw new Xunit.Sdk.XunitException(error);
@@ -124,7 +166,7 @@ namespace MailServer.Tests
         }
 
         /// <summary>
-        /// 在指定数据库文件中执行SQL
+        /// 在指定数据库文件中执行SQL（bit 列按保存的文本返回）
         /// </summary>
         public static string SqlOn(string database, string sql, params object[] values)
         {
@@ -137,8 +179,14 @@ namespace MailServer.Tests
                     {
                         cmd.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
                     }
-                    object result = cmd.ExecuteScalar();
-                    return result == null || result == DBNull.Value ? null : Convert.ToString(result);
+                    using (SqliteDataReader reader = cmd.ExecuteReader())
+                    {
+                        if (!reader.Read() || reader.FieldCount == 0 || reader.IsDBNull(0))
+                        {
+                            return null;
+                        }
+                        return reader.GetFieldType(0) == typeof(bool) ? reader.GetString(0) : Convert.ToString(reader.GetValue(0));
+                    }
                 }
             }
         }
@@ -180,6 +228,16 @@ namespace MailServer.Tests
             Sql("insert into " + table + " (MailGuid, UserGuid, MailServerMessageID, Folder, MailFrom, FromAddress, MailTo, CC, Subject, HTMLBody, Body, Size, Date, IsNew, IsRead, IsValid, IsApproved) values (@p0, @p1, abs(random() % 100000), @p2, @p3, @p3, @p4, '', @p5, @p6, @p6, 100, @p7, @p8, @p9, 'true', 'true')",
                 mailGuid, user.UserGuid, folder ?? table, from, to, subject, body, date ?? DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), isNew ? "true" : "false", isNew ? "false" : "true");
             return mailGuid;
+        }
+
+        /// <summary>
+        /// 改变当前站点的一个 appSettings 值（只在内存中）
+        /// </summary>
+        public static void SetAppSetting(string key, string value)
+        {
+            System.Collections.Specialized.NameValueCollection settings = System.Configuration.ConfigurationManager.AppSettings;
+            typeof(System.Collections.Specialized.NameObjectCollectionBase).GetProperty("IsReadOnly", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(settings, false);
+            settings[key] = value;
         }
 
         /// <summary>
