@@ -60,7 +60,7 @@ namespace MailServer.Tests
         }
 
         /// <summary>
-        /// 确保授权服务替身在运行（web.config 的 LicenseWebServiceURL 指向它）：没有时用 start.sh 启动站点，测试进程结束时停止
+        /// 确保授权服务替身在运行（web.config 的 LicenseWebServiceURL 指向它）：没有时用 start.sh 启动站点，测试进程结束后停止
         /// </summary>
         public static void StartLicenseServer()
         {
@@ -68,8 +68,8 @@ namespace MailServer.Tests
             {
                 return;
             }
-            licenseServer = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("bash", Path.Combine(Repo, "start.sh")) { UseShellExecute = false, RedirectStandardOutput = true });
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => System.Diagnostics.Process.Start("kill", "-TERM " + licenseServer.Id).WaitForExit();
+            string watch = "bash '" + Path.Combine(Repo, "start.sh") + "' & site=$!; while kill -0 " + System.Diagnostics.Process.GetCurrentProcess().Id + " 2>/dev/null; do sleep 1; done; kill -TERM $site";
+            licenseServer = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("bash", "-c \"" + watch + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
             for (int i = 0; i < 120 && !Answers(); i++)
             {
                 Thread.Sleep(1000);
