@@ -30,6 +30,21 @@ namespace MailServer.Tests
         }
 
         [Fact]
+        public void SubPageDesignSetsItsMasterPageParameters()
+        {
+            TestSite.Run(() =>
+            {
+                UserInfoModel user = Site.AddUser("design");
+                Site.Request("SubPageDesign.aspx", "", null, user);
+                System.Web.UI.Page page = (System.Web.UI.Page)System.Web.Compilation.BuildManager.CreateInstanceFromVirtualPath("~/SubPageDesign.aspx", typeof(System.Web.UI.Page));
+                Site.Load(page, user);
+                WebContentMasterPageParameterClass parameter = ((MailServer.MasterPage.MasterPage)page.Master).WebContentMasterPageParameter;
+                Assert.True(parameter.NeedCheckUserIsLoggin);
+                Assert.Equal("邮件中心 - 最好用的企业邮箱", parameter.SubSystemPageTitle);
+            });
+        }
+
+        [Fact]
         public void SerialNumberIsCheckedAndLicenceServerRefuses()
         {
             TestSite.StartLicenseServer();

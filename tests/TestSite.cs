@@ -251,18 +251,25 @@ namespace MailServer.Tests
         }
 
         /// <summary>
-        /// 在授权检查之后运行页面自身的 Page_Load（当前请求由 Request 设置），返回页面写出的内容
+        /// 在授权检查之后运行页面自身的 Page_Load（当前请求由 Request 设置），返回页面写出的内容；
+        /// 由标记编译的页面（BuildManager.CreateInstanceFromVirtualPath）先建立控件和母版
         /// </summary>
         public static string Load(System.Web.UI.Page page, UserInfoModel user = null)
         {
             HttpContext context = HttpContext.Current;
-            foreach (System.Reflection.FieldInfo field in typeof(System.Web.UI.Page).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
+            foreach (System.Reflection.FieldInfo field in typeof(System.Web.UI.Page).GetFields(flags))
             {
                 object value = field.FieldType == typeof(HttpContext) ? context : field.FieldType == typeof(HttpResponse) ? context.Response : field.FieldType == typeof(HttpRequest) ? (object)context.Request : null;
                 if (value != null)
                 {
                     field.SetValue(page, value);
                 }
+            }
+            if (page.GetType().Assembly != typeof(App).Assembly)
+            {
+                page.GetType().GetMethod("FrameworkInitialize", flags).Invoke(page, null);
+                typeof(System.Web.UI.Page).GetMethod("ApplyMasterPage", flags).Invoke(page, null);
             }
             if (page is UserPageBaseClass)
             {
@@ -271,7 +278,7 @@ namespace MailServer.Tests
             }
             try
             {
-                page.GetType().GetMethod("Page_Load", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).Invoke(page, new object[] { page, EventArgs.Empty });
+                page.GetType().GetMethod("Page_Load", flags).Invoke(page, new object[] { page, EventArgs.Empty });
             }
             catch (System.Reflection.TargetInvocationException ex) when (ex.InnerException is ThreadAbortException)
             {

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using PublicFunctions;
 using PublicFunctions.MailServer.Message;
+using ButtonType = PublicFunctions.Button.RoundButtonTypeEnum;
 using SqlDataFactory = PublicFunctions.DBHelper.RawDBHelper.SqlDataFactory;
 
 namespace CustomizedWCFLogic.ServiceFactory
@@ -173,11 +176,126 @@ namespace CustomizedWCFLogic.ServiceFactory
         #region 邮箱页面
 
         /// <summary>
+        /// Ajax 处理页面地址
+        /// </summary>
+        private const string AjaxURL = "Ajax/ServiceFactory/WebMailEngine.aspx";
+
+        /// <summary>
+        /// 系统文件夹及其显示名称
+        /// </summary>
+        private static readonly string[][] SystemFolderNames = { new[] { "Inbox", "收件箱" }, new[] { "Draft", "草稿箱" }, new[] { "Sent", "已发送" }, new[] { "Trash", "已删除" }, new[] { "Spam", "垃圾邮件" } };
+
+        /// <summary>
+        /// JS 字符串（单引号内）
+        /// </summary>
+        private static string Js(string Text)
+        {
+            return "'" + System.Web.HttpUtility.JavaScriptStringEncode(Text ?? "") + "'";
+        }
+
+        /// <summary>
+        /// 网址参数编码
+        /// </summary>
+        private static string Url(string Text)
+        {
+            return System.Web.HttpUtility.UrlEncode(Text ?? "");
+        }
+
+        /// <summary>
+        /// 列表参数（文件夹、标签、关键字）组成的网址查询串
+        /// </summary>
+        private static string ListQuery(WebMailEngineParameterClass WebMailEngineParameter)
+        {
+            return "Folder=" + Url(WebMailEngineParameter.Folder)
+                + (Check.IsNull(WebMailEngineParameter.Tag) ? "" : "&Tag=" + Url(WebMailEngineParameter.Tag))
+                + (Check.IsNull(WebMailEngineParameter.Keyword) ? "" : "&Keyword=" + Url(WebMailEngineParameter.Keyword));
+        }
+
+        /// <summary>
+        /// 阅读邮件链接
+        /// </summary>
+        private static string ReadMailURL(WebMailEngineParameterClass WebMailEngineParameter, string MailGuid, long RowIndex)
+        {
+            return "ReadMail.aspx?" + ListQuery(WebMailEngineParameter) + "&MailGuid=" + Url(MailGuid) + "&RowIndex=" + RowIndex
+                + "&VerifyCode=" + ProjectSetting.BlindLink.GenerateViewMailVerifyCodeNotLogin(MailGuid);
+        }
+
+        /// <summary>
+        /// 提交到 Ajax 页面、成功后执行 Then 的脚本
+        /// </summary>
+        private static string Post(string Data, string Then)
+        {
+            return "javascript:AjaxPost('" + AjaxURL + "',{" + Data + "},function(){" + Then + "})";
+        }
+
+        /// <summary>
+        /// 按钮 HTML
+        /// </summary>
+        private static string Btn(ButtonType Type, string Text, string Click)
+        {
+            return new PublicFunctions.Button.RoundButton(Type) { Text = Text, ClickEventSetting = Click }.ToHTML();
+        }
+
+        /// <summary>
+        /// 用户的名称列表（自定义文件夹或标签名）
+        /// </summary>
+        private static List<string> NameList(SqlDataFactory db, string Sql, string UserGuid)
+        {
+            return db.GetDataTable(Sql, new Dictionary<string, object> { { "@UserGuid", UserGuid } }).Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToList();
+        }
+
+        /// <summary>
+        /// 来往邮件链接
+        /// </summary>
+        private static string ContactLink(string Address)
+        {
+            return Check.IsNull(Address) ? "" : "<a href=\"EmailHistory.aspx?EmailAddress=" + Html(Url(Address)) + "\">" + Html(Address) + "</a>";
+        }
+
+        /// <summary>
         /// 邮件左侧菜单
         /// </summary>
         public static string GetPageLeftMenuMailHTML(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo)
         {
-            throw new NotImplementedException();
+            Dictionary<string, object> p = new Dictionary<string, object> { { "@UserGuid", UserInfo.UserGuid } };
+            Dictionary<string, int> unread = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+            List<string> folders, tags;
+            using (SqlDataFactory db = OpenDB())
+            {
+                foreach (System.Data.DataRow row in db.GetDataTable("select Folder, count(*) as N from Inbox where UserGuid=@UserGuid and IsNew='true' group by Folder union all select Folder, count(*) from Sent where UserGuid=@UserGuid and IsNew='true' group by Folder", p).Rows)
+                {
+                    unread[row[0].ToString()] = ConvertData.ConvertInt(row[1].ToString());
+                }
+                folders = NameList(db, "select FolderName from MailFolderList where UserGuid=@UserGuid order by ID", UserInfo.UserGuid);
+                tags = NameList(db, "select TagName from MailTagNameList where UserGuid=@UserGuid order by ID", UserInfo.UserGuid);
+            }
+            bool isTag = !Check.IsNull(WebMailEngineParameter.Tag);
+            Func<string, string, string, bool, string> item = (url, text, count, current) => "<li" + (current ? " class='Current'" : "") + "><a href=\"" + Html(url) + "\">" + Html(text) + "</a>" + count + "</li>";
+            Func<string, string, string> folderItem = (name, text) => item("WebMail.aspx?Folder=" + Url(name), text,
+                unread.ContainsKey(name) && unread[name] > 0 ? "<span class='UnreadCount'>(" + unread[name] + ")</span>" : "",
+                !isTag && string.Equals(name, WebMailEngineParameter.Folder, StringComparison.OrdinalIgnoreCase));
+            string dialog = "javascript:LoadDialog('" + AjaxURL + "',{Action:'{0}'})";
+
+            StringBuilder sb = new StringBuilder("<div class='PageLeftMenuMail'>");
+            sb.Append("<div class='ComposeLink'><a href=\"Compose.aspx\">写信</a></div><ul class='SystemFolderList'>");
+            foreach (string[] f in SystemFolderNames)
+            {
+                sb.Append(folderItem(f[0], f[1]));
+            }
+            sb.Append("</ul><div class='MenuTitle'>我的文件夹</div><ul class='MailFolderList'>");
+            foreach (string f in folders)
+            {
+                sb.Append(folderItem(f, f));
+            }
+            sb.Append(item(dialog.Replace("{0}", "LoadMailFolderAdminPage"), "管理文件夹", "", false));
+            sb.Append("</ul><div class='MenuTitle'>标签</div><ul class='MailTagList'>");
+            foreach (string t in tags)
+            {
+                sb.Append(item("WebMail.aspx?Tag=" + Url(t), t, "", isTag && string.Equals(t, WebMailEngineParameter.Tag, StringComparison.OrdinalIgnoreCase)));
+            }
+            sb.Append(item(dialog.Replace("{0}", "LoadMailTagNameAdminPage"), "管理标签", "", false));
+            sb.Append("</ul><ul class='MailSearch'>" + item(dialog.Replace("{0}", "LoadFullSearchPage"), "全文检索", "", false) + "</ul></div>");
+            return sb.ToString();
         }
 
         /// <summary>
@@ -185,7 +303,42 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static string GetToolBarHTML(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo)
         {
-            throw new NotImplementedException();
+            string folder = WebMailEngineParameter.Folder;
+            bool isTrash = string.Equals(folder, "Trash", StringComparison.OrdinalIgnoreCase), isTag = !Check.IsNull(WebMailEngineParameter.Tag);
+            string list = "Folder:" + Js(folder) + ",MailGuidList:GetCheckedValues('MailGuid')";
+            Func<string, string> act = data => Post("Action:" + data + "," + list, "location.reload();");
+
+            StringBuilder sb = new StringBuilder("<div class='PageTopToolbar'>");
+            sb.Append(Btn(ButtonType.删除, "删除", act(isTrash ? "'RealDeleteEmail'" : "'DeleteEmail'")));
+            sb.Append(Btn(ButtonType.普通, "彻底删除", act("'RealDeleteEmail'")));
+            sb.Append(Btn(ButtonType.普通, "标为已读", act("'MarkRead',MarkIsNew:'false'")));
+            sb.Append(Btn(ButtonType.普通, "标为未读", act("'MarkRead',MarkIsNew:'true'")));
+            sb.Append(Btn(ButtonType.普通, "标星", act("'MarkStar',MarkIsStar:'true'")));
+            sb.Append(Btn(ButtonType.普通, "取消标星", act("'MarkStar',MarkIsStar:'false'")));
+            if (WebMailEngineParameter.MessageType == MessageTypeEnum.Inbox)
+            {
+                List<string> folders;
+                using (SqlDataFactory db = OpenDB())
+                {
+                    folders = NameList(db, "select FolderName from MailFolderList where UserGuid=@UserGuid order by ID", UserInfo.UserGuid);
+                }
+                sb.Append("<select class='MoveFolderSelect' onchange=\"" + Html("if(this.value){" + act("'MoveFolder',MoveFolder:this.value").Substring(11) + "}") + "\"><option value=''>移动到…</option><option value='Inbox'>收件箱</option>");
+                foreach (string f in folders)
+                {
+                    sb.Append("<option value=\"" + Html(f) + "\">" + Html(f) + "</option>");
+                }
+                sb.Append("</select>");
+                sb.Append(Btn(ButtonType.普通, "举报垃圾邮件", "javascript:LoadDialog('" + AjaxURL + "',{Action:'LoadMailSpamReportPage',MailGuidList:GetCheckedValues('MailGuid')})"));
+            }
+            sb.Append(Btn(ButtonType.普通, "标签", "javascript:LoadDialog('" + AjaxURL + "',{Action:'LoadAdminMailTagPage',AdminMailGuid:GetCheckedValues('MailGuid')})"));
+            sb.Append(Btn(ButtonType.普通, "取消标签", act("'BulkCancelAllTag'")));
+            sb.Append(Btn(ButtonType.普通, "全部标为已读", act("'MarkAllRead'")));
+            if (!isTag)
+            {
+                sb.Append(Btn(ButtonType.普通, "清空", "javascript:if(confirm('确定要清空此文件夹中的全部邮件吗？')){" + Post("Action:'ClearFolder',ClearFolder:" + Js(folder), "location.reload();").Substring(11) + "}"));
+            }
+            sb.Append("</div>");
+            return sb.ToString();
         }
 
         /// <summary>
@@ -193,7 +346,58 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static string GetEmailList(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo, out string ErrorMsg)
         {
-            throw new NotImplementedException();
+            ErrorMsg = "";
+            Dictionary<string, object> p = new Dictionary<string, object>();
+            string where = MailListWhere(WebMailEngineParameter, p);
+            p["@UserGuid"] = UserInfo.UserGuid;
+            string table = WebMailEngineParameter.MessageType.ToString();
+            bool isSent = WebMailEngineParameter.MessageType == MessageTypeEnum.Sent;
+            int size = WebMailEngineParameter.PageSize, page = WebMailEngineParameter.PageNo;
+            long total;
+            System.Data.DataTable dt;
+            using (SqlDataFactory db = OpenDB())
+            {
+                total = ConvertData.ConvertLong(db.GetCellFieldValue("N", "select count(*) as N from " + table + " where " + where, p));
+                p["@Limit"] = size;
+                p["@Offset"] = (long)(page - 1) * size;
+                dt = db.GetDataTable("select MailGuid, MailFrom, FromAddress, MailTo, Subject, Date, IsNew, IsStar from " + table + " where " + where + MailListOrder + " limit @Limit offset @Offset", p);
+            }
+            if (dt.Rows.Count == 0)
+            {
+                ErrorMsg = "此文件夹中没有邮件！";
+                return "<div class='AlertMsgDIVNew'>" + ErrorMsg + "</div>";
+            }
+
+            StringBuilder sb = new StringBuilder("<table class='MailListTable'><tr><th><input type='checkbox' data-checkall='MailGuid' /></th><th></th><th>" + (isSent ? "收件人" : "发件人") + "</th><th>主题</th><th>时间</th></tr>");
+            long rowIndex = (long)(page - 1) * size;
+            foreach (System.Data.DataRow row in dt.Rows)
+            {
+                string guid = row["MailGuid"].ToString(), subject = row["Subject"].ToString();
+                string who = isSent ? row["MailTo"].ToString() : (Check.IsNull(row["MailFrom"]) ? row["FromAddress"].ToString() : row["MailFrom"].ToString());
+                DateTime date;
+                bool star = ConvertData.ConvertToBool(row["IsStar"]);
+                sb.Append("<tr class='MailRow" + (ConvertData.ConvertToBool(row["IsNew"]) ? " Unread" : "") + "'>");
+                sb.Append("<td><input type='checkbox' name='MailGuid' value=\"" + Html(guid) + "\" /></td>");
+                sb.Append("<td class='" + (star ? "Star" : "NoStar") + "'>" + (star ? "★" : "☆") + "</td>");
+                sb.Append("<td>" + Html(who) + "</td>");
+                sb.Append("<td><a href=\"" + Html(ReadMailURL(WebMailEngineParameter, guid, ++rowIndex)) + "\">" + Html(Check.IsNull(subject) ? "(无主题)" : subject) + "</a></td>");
+                sb.Append("<td>" + (DateTime.TryParse(row["Date"].ToString(), out date) ? ConvertData.GetDisplayDate(date) : Html(row["Date"].ToString())) + "</td></tr>");
+            }
+            sb.Append("</table>");
+
+            long pages = (total + size - 1) / size;
+            string pageURL = "WebMail.aspx?" + ListQuery(WebMailEngineParameter) + "&PageNo=";
+            sb.Append("<div class='PagerDIV'>共 " + total + " 封，第 " + page + "/" + pages + " 页");
+            if (page > 1)
+            {
+                sb.Append(" <a href=\"" + Html(pageURL + (page - 1)) + "\">上一页</a>");
+            }
+            if (page < pages)
+            {
+                sb.Append(" <a href=\"" + Html(pageURL + (page + 1)) + "\">下一页</a>");
+            }
+            sb.Append("</div>");
+            return sb.ToString();
         }
 
         /// <summary>
@@ -201,7 +405,37 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel ViewMail(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo, string MailGuid, string VerifyCode, long RowIndex, out string ContactHTML, out bool IsOtherFolderMail, bool IsPrint, bool IsMailOnly)
         {
-            throw new NotImplementedException();
+            AjaxResultModel arm = new AjaxResultModel();
+            ContactHTML = "";
+            IsOtherFolderMail = false;
+            if (Check.IsNull(MailGuid) || VerifyCode != ProjectSetting.BlindLink.GenerateViewMailVerifyCodeNotLogin(MailGuid))
+            {
+                arm.ErrorMsg = "对不起，无效的验证码！";
+                return arm;
+            }
+            string table = WebMailEngineParameter.MessageType.ToString();
+            Dictionary<string, object> p = new Dictionary<string, object> { { "@MailGuid", MailGuid }, { "@UserGuid", UserInfo.UserGuid }, { "@Now", Now() } };
+            Dictionary<string, string> mail;
+            using (SqlDataFactory db = OpenDB())
+            {
+                mail = db.GetCellRowDictionary("select * from " + table + " where MailGuid=@MailGuid and UserGuid=@UserGuid", p, true);
+                if (mail.Count == 0)
+                {
+                    arm.ErrorMsg = "对不起，邮件记录不存在！";
+                    return arm;
+                }
+                if (string.Equals(mail["Folder"], "Draft", StringComparison.OrdinalIgnoreCase))
+                {
+                    IsOtherFolderMail = true;
+                    arm.IsSuccess = true;
+                    return arm;
+                }
+                db.ExecuteSQLBool("update " + table + " set IsNew='false', IsRead='true', LastReadDate=@Now where MailGuid=@MailGuid and UserGuid=@UserGuid", p);
+            }
+            ContactHTML = ContactLink(mail["FromAddress"]);
+            string brief;
+            bool isDraft;
+            return DisplayEmail(WebMailEngineParameter, UserInfo, MailGuid, VerifyCode, mail, new List<string>(), out brief, out isDraft, IsPrint);
         }
 
         /// <summary>
@@ -209,7 +443,44 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static string GetReadEmailToolBarHTML(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo, string MailGuid, string VerifyCode, long RowIndex, out string ContactHTML)
         {
-            throw new NotImplementedException();
+            string table = WebMailEngineParameter.MessageType.ToString(), previous = "", next = "";
+            Dictionary<string, object> p = new Dictionary<string, object>();
+            string where = MailListWhere(WebMailEngineParameter, p);
+            p["@UserGuid"] = UserInfo.UserGuid;
+            p["@MailGuid"] = MailGuid;
+            using (SqlDataFactory db = OpenDB())
+            {
+                ContactHTML = ContactLink(db.GetCellFieldValue("FromAddress", "select FromAddress from " + table + " where MailGuid=@MailGuid and UserGuid=@UserGuid", p));
+                string sql = "select MailGuid from " + table + " where " + where + MailListOrder + " limit 1 offset @Offset";
+                if (RowIndex > 1)
+                {
+                    p["@Offset"] = RowIndex - 2;
+                    previous = db.GetCellFieldValue("MailGuid", sql, p);
+                }
+                if (RowIndex > 0)
+                {
+                    p["@Offset"] = RowIndex;
+                    next = db.GetCellFieldValue("MailGuid", sql, p);
+                }
+            }
+            string related = "Compose.aspx?Action={0}&RelatedMailGuid=" + Url(MailGuid);
+            StringBuilder sb = new StringBuilder("<div class='PageTopToolbar'>");
+            sb.Append(Btn(ButtonType.回复, "回复", related.Replace("{0}", "Reply")));
+            sb.Append(Btn(ButtonType.转发, "转发", related.Replace("{0}", "Forward")));
+            sb.Append(Btn(ButtonType.删除, "删除", Post("Action:'DeleteEmail',Folder:" + Js(WebMailEngineParameter.Folder) + ",MailGuidList:" + Js(MailGuid),
+                "location.href=" + Js("WebMail.aspx?" + ListQuery(WebMailEngineParameter)) + ";")));
+            sb.Append(Btn(ButtonType.打印, "打印", "javascript:window.open(" + Js("A_MailServer_PreverifySPLN.aspx?MessageType=" + table + "&MailGuid=" + Url(MailGuid)
+                + "&VerifyCode=" + ProjectSetting.BlindLink.GenerateViewMailVerifyCodeNotLogin(MailGuid)) + ")"));
+            if (!Check.IsNull(previous))
+            {
+                sb.Append(Btn(ButtonType.普通, "上一封", ReadMailURL(WebMailEngineParameter, previous, RowIndex - 1)));
+            }
+            if (!Check.IsNull(next))
+            {
+                sb.Append(Btn(ButtonType.普通, "下一封", ReadMailURL(WebMailEngineParameter, next, RowIndex + 1)));
+            }
+            sb.Append("</div>");
+            return sb.ToString();
         }
 
         /// <summary>
@@ -217,7 +488,36 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel DisplayEmail(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo, string MailGuid, string VerifyCode, Dictionary<string, string> MailDictionary, List<string> AttachmentIdList, out string BriefHTML, out bool IsAllImage, bool IsPrint)
         {
-            throw new NotImplementedException();
+            Func<string, string> v = key => PublicFunctions.PublicFunctions.GetDataFromDictionary(key, MailDictionary, "", true) ?? "";
+            string from = Check.IsNull(v("MailFrom")) ? v("FromAddress") : v("MailFrom");
+            string subject = Check.IsNull(v("Subject")) ? "(无主题)" : v("Subject");
+            DateTime date;
+            string dateText = DateTime.TryParse(v("Date"), out date) ? date.ToString("yyyy年MM月dd日 HH:mm") + "（" + PublicFunctions.PublicFunctions.GetWeekDayCN(date) + "）" : v("Date");
+            string body = Check.IsNull(v("HTMLBody")) ? Html(v("Body")).Replace("\n", "<br />") : v("HTMLBody");
+            IsAllImage = string.Equals(v("Folder"), "Draft", StringComparison.OrdinalIgnoreCase);
+            BriefHTML = "<span class='MailBrief'>" + Html(subject) + " - " + Html(from) + "</span>";
+
+            StringBuilder sb = new StringBuilder("<div class='ReadMailDIV'><div class='MailHeaderDIV'><h2 class='MailSubject'>" + Html(subject) + "</h2><table class='MailHeaderTable'>");
+            sb.Append("<tr><th>发件人：</th><td>" + Html(from) + "</td></tr><tr><th>收件人：</th><td>" + Html(v("MailTo")) + "</td></tr>");
+            if (!Check.IsNull(v("CC")))
+            {
+                sb.Append("<tr><th>抄送：</th><td>" + Html(v("CC")) + "</td></tr>");
+            }
+            sb.Append("<tr><th>时间：</th><td>" + Html(dateText) + "</td></tr></table></div>");
+            sb.Append("<div class='MailBodyDIV'>" + MailHTMLBodyFilter(body) + "</div>");
+
+            string errmsg;
+            List<long> ids = Check.IsNull(v("Attachments")) ? null : Serializer.DeSerializeJSON<List<long>>(v("Attachments"), out errmsg);
+            if ((ids != null && ids.Count > 0) || (AttachmentIdList != null && AttachmentIdList.Count > 0))
+            {
+                bool inbox = WebMailEngineParameter.MessageType == MessageTypeEnum.Inbox;
+                sb.Append("<div class='MailAttachmentsDIV'><div class='MailAttachmentsTitle'>附件：</div>");
+                sb.Append(PublicFunctions.AllFilesAttachment.AllFilesAttachmentClass.LoadAllFilesAttachmentList("AllMailAttachmentsDIV", System.Configuration.ConfigurationManager.AppSettings["SubSystemCode"],
+                    WebMailEngineParameter.MessageType.ToString(), inbox ? v("ID") : v("MailServerMessageID"), false, "", "List", ""));
+                sb.Append("</div>");
+            }
+            sb.Append("</div>");
+            return new AjaxResultModel { IsSuccess = true, Result = sb.ToString() };
         }
 
         /// <summary>
@@ -225,7 +525,10 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static string MailHTMLBodyFilter(string HTMLBody)
         {
-            throw new NotImplementedException();
+            RegexOptions o = RegexOptions.IgnoreCase | RegexOptions.Singleline;
+            string html = Regex.Replace(HTMLBody ?? "", @"<(script|iframe|object|embed)\b.*?</\1\s*>", "", o);
+            html = Regex.Replace(html, @"</?(script|iframe|object|embed)\b[^>]*>", "", o);
+            return Regex.Replace(html, @"<[^>]+>", m => Regex.Replace(Regex.Replace(m.Value, @"[\s/]on\w+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]*)", " ", o), @"javascript\s*:", "", o));
         }
 
         /// <summary>
@@ -233,7 +536,17 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel CheckNewMessage(UserInfoModel UserInfo)
         {
-            throw new NotImplementedException();
+            long count;
+            using (SqlDataFactory db = OpenDB())
+            {
+                count = ConvertData.ConvertLong(db.GetCellFieldValue("N", "select count(*) as N from Inbox where UserGuid=@UserGuid and Folder='Inbox' and IsNew='true'", new Dictionary<string, object> { { "@UserGuid", UserInfo.UserGuid } }));
+            }
+            return new AjaxResultModel
+            {
+                IsSuccess = true,
+                Result = count.ToString(),
+                Script = "document.title=" + (count > 0 ? "'(" + count + ") '+" : "") + "document.title.replace(/^\\(\\d+\\) /,'');"
+            };
         }
 
         #endregion

@@ -1,0 +1,161 @@
+using System.Collections.Generic;
+using CustomizedWCFLogic;
+using PublicFunctions;
+using Xunit;
+using Db = PublicFunctions.DBHelper.RawDBHelper.SqlDataFactory;
+using E = CustomizedWCFLogic.ServiceFactory.WebMailEngine;
+
+namespace MailServer.Tests
+{
+    /// <summary>
+    /// 邮箱页面：列表、阅读、打印、预览、新邮件检查
+    /// </summary>
+    public class MailboxPageTests
+    {
+        private static E.WebMailEngineParameterClass P(UserInfoModel user, string query)
+        {
+            Site.Request("WebMail.aspx", query, null, user);
+            return new E.WebMailEngineParameterClass(user.UserGuid, PublicFunctions.PublicFunctions.GetHttpContextRequestDictonary());
+        }
+
+        private static string Code(string mailGuid)
+        {
+            return ProjectSetting.BlindLink.GenerateViewMailVerifyCodeNotLogin(mailGuid);
+        }
+
+        [Fact]
+        public void WebMail_ListAndMenu()
+        {
+            TestSite.Run(() =>
+            {
+                UserInfoModel u = Site.AddUser("mbList");
+                Site.AddMail("Inbox", u, "a@x.test", "t@x.test", "OldMail", date: "2020-01-01 08:00:00");
+                string tagged = Site.AddMail("Inbox", u, "b@x.test", "t@x.test", "NewApple", date: "2024-01-01 08:00:00");
+                Site.AddMail("Inbox", Site.AddUser("mbListOther"), "c@x.test", "t@x.test", "OthersMail");
+                Site.Sql("insert into MailTagNameList (UserGuid, TagName) values (@p0, '重要')", u.UserGuid);
+                Site.Sql("insert into MailTagList (UserGuid, MailGuid, TagName) values (@p0, @p1, '重要')", u.UserGuid, tagged);
+                Site.Sql("insert into MailFolderList (UserGuid, FolderName) values (@p0, '项目')", u.UserGuid);
+                string err;
+
+                string html = E.GetEmailList(P(u, "Folder=Inbox"), u, out err);
+                Assert.True(html.IndexOf("NewApple") >= 0 && html.IndexOf("NewApple") < html.IndexOf("OldMail"), html);
+                Assert.DoesNotContain("OthersMail", html);
+                Assert.Contains("VerifyCode=" + Code(tagged), html);
+
+                Assert.Contains("AlertMsgDIVNew", E.GetEmailList(P(u, "Folder=Spam"), u, out err));
+                Assert.False(string.IsNullOrEmpty(err));
+
+                foreach (string query in new[] { "Tag=%e9%87%8d%e8%a6%81", "Folder=Inbox&Keyword=apple" })
+                {
+                    html = E.GetEmailList(P(u, query), u, out err);
+                    Assert.True(html.Contains("NewApple") && !html.Contains("OldMail"), query);
+                }
+
+                string menu = E.GetPageLeftMenuMailHTML(P(u, "Folder=Inbox"), u);
+                Assert.Contains("(2)", menu);
+                Assert.True(menu.Contains("项目") && menu.Contains("重要"), menu);
+            });
+        }
+
+        [Fact]
+        public void ReadMail_CodeDraftShowAndToolbar()
+        {
+            TestSite.Run(() =>
+            {
+                UserInfoModel u = Site.AddUser("mbRead");
+                Site.AddMail("Inbox", u, "a@x.test", "t@x.test", "第三", date: "2020-01-01 08:00:00");
+                string mail = Site.AddMail("Inbox", u, "boss@x.test", "t@x.test", "第二", date: "2021-01-01 08:00:00",
+                    body: "<p onclick=\"steal()\">BodyText</p><script>alert(1)</script><a href=\"javascript:alert(2)\">x</a><iframe src=\"y\"></iframe>");
+                Site.AddMail("Inbox", u, "c@x.test", "t@x.test", "第一", date: "2022-01-01 08:00:00");
+                string draft = Site.AddMail("Sent", u, "t@x.test", "d@x.test", "草稿", folder: "Draft");
+                string contact; bool other;
+
+                Assert.False(E.ViewMail(P(u, "Folder=Inbox"), u, mail, "bad", 2, out contact, out other, false, false).IsSuccess);
+                Assert.Equal("1", Site.Sql("select count(*) from Inbox where MailGuid=@p0 and IsNew='true'", mail));
+
+                E.ViewMail(P(u, "Folder=Draft"), u, draft, Code(draft), 1, out contact, out other, false, false);
+                Assert.True(other);
+
+                AjaxResultModel arm = E.ViewMail(P(u, "Folder=Inbox"), u, mail, Code(mail), 2, out contact, out other, false, false);
+                Assert.True(arm.IsSuccess, arm.ErrorMsg);
+                Assert.Contains("BodyText", arm.Result);
+                Assert.Contains("boss@x.test", arm.Result + contact);
+                foreach (string bad in new[] { "<script", "alert(1)", "onclick", "javascript:", "<iframe" })
+                {
+                    Assert.DoesNotContain(bad, arm.Result);
+                }
+                Assert.Equal("1", Site.Sql("select count(*) from Inbox where MailGuid=@p0 and IsNew='false' and IsRead='true'", mail));
+
+                string bar = E.GetReadEmailToolBarHTML(P(u, "Folder=Inbox"), u, mail, Code(mail), 2, out contact);
+                foreach (string part in new[] { "Action=Reply", "Action=Forward", "DeleteEmail", "A_MailServer_PreverifySPLN.aspx", "RowIndex=1", "RowIndex=3" })
+                {
+                    Assert.Contains(part, bar);
+                }
+            });
+        }
+
+        [Fact]
+        public void PrintMail_CodeAndAttachments()
+        {
+            TestSite.Run(() =>
+            {
+                UserInfoModel u = Site.AddUser("mbPrint");
+                string mail = Site.AddMail("Inbox", u, "a@x.test", "t@x.test", "PrintSubject");
+                string id = Site.Sql("update Inbox set Attachments='[1]' where MailGuid=@p0; select ID from Inbox where MailGuid=@p0", mail);
+                Site.Sql("insert into AllFilesAttachment (TableName, BusinessKey, fileurl, oldfilename) values ('Inbox', @p0, 'a.txt', 'file1.txt')", id);
+                Assert.NotEqual("bad", Code(mail));
+
+                var wmep = new E.WebMailEngineParameterClass { UserGuid = PublicSetting.NullGuid, Folder = "Inbox" };
+                Dictionary<string, string> dict;
+                using (Db db = new Db(PublicSetting.RawDBHelper_ApplicationSetting_ConnectionStringKey)) dict = db.GetCellRowDictionary("select * from Inbox where MailGuid='" + mail + "'", true);
+                string brief; bool draft;
+                AjaxResultModel arm = E.DisplayEmail(wmep, null, mail, Code(mail), dict, new List<string>(), out brief, out draft, true);
+                Assert.True(arm.IsSuccess);
+                Assert.Contains("PrintSubject", arm.Result);
+                Assert.Contains("file1.txt", arm.Result);
+            });
+        }
+
+        [Fact]
+        public void PreviewMail_StateObject()
+        {
+            TestSite.Run(() =>
+            {
+                UserInfoModel u = Site.AddUser("mbPreview");
+                string key = "PreviewMail" + u.UserGuid;
+                long id = StateObjectClass.Set(key, new Dictionary<string, string> { { "MailTo", "to@x.test" }, { "CC", "" }, { "BCC", "" }, { "Subject", "" }, { "HTMLBody", "<b>预览</b>" },
+                    { "FromAddress", "mbPreview@mail.test" }, { "Folder", "Sent" }, { "UserGuid", u.UserGuid }, { "Date", System.DateTime.Now.ToString() } });
+                Assert.Null(StateObjectClass.Get<Dictionary<string, string>>(id + 1000, key, false));
+
+                Dictionary<string, string> state = StateObjectClass.Get<Dictionary<string, string>>(id, key, false);
+                var p = new E.WebMailEngineParameterClass { UserGuid = u.UserGuid, Folder = "Inbox" };
+                string brief; bool draft;
+                AjaxResultModel arm = E.DisplayEmail(p, null, "", "", state, new List<string>(), out brief, out draft, true);
+                Assert.True(arm.IsSuccess);
+                Assert.Contains("<b>预览</b>", arm.Result);
+                Assert.Contains("to@x.test", arm.Result);
+            });
+        }
+
+        [Fact]
+        public void CheckNewMessage_CountAndLogin()
+        {
+            TestSite.Run(() =>
+            {
+                UserInfoModel u = Site.AddUser("mbCheck");
+                Site.AddMail("Inbox", u, "a@x.test", "t@x.test", "新");
+                Site.AddMail("Inbox", u, "a@x.test", "t@x.test", "垃圾", folder: "Spam");
+                Site.AddMail("Inbox", Site.AddUser("mbCheckOther"), "a@x.test", "t@x.test", "别人");
+
+                Site.Request("Ajax/ServiceFactory/CheckNewMessage.aspx", "", null, u);
+                var json = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<AjaxResultModel>(Site.Load(new MailServer.Ajax.ServiceFactory.CheckNewMessage(), u));
+                Assert.True(json.IsSuccess);
+                Assert.Equal("1", json.Result);
+                Assert.Contains("(1)", json.Script);
+
+                Site.Request("Ajax/ServiceFactory/CheckNewMessage.aspx");
+                Assert.Contains("用户未登录！", Site.Load(new MailServer.Ajax.ServiceFactory.CheckNewMessage()));
+            });
+        }
+    }
+}
