@@ -1,8 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Data;
-using System.Linq;
-using System.Text;
 using PublicFunctions;
 using SqlDataFactory = PublicFunctions.DBHelper.RawDBHelper.SqlDataFactory;
 using static CustomizedWCFLogic.ServiceFactory.WebMailEngine;
@@ -19,7 +15,7 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel Load_AddNew_Page(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo)
         {
-            throw new NotImplementedException();
+            return NameEditPage(UserInfo, true, false);
         }
 
         /// <summary>
@@ -27,7 +23,7 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel AddNewEvent(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo)
         {
-            throw new NotImplementedException();
+            return NameSaveEvent(UserInfo, true, false, null);
         }
 
         /// <summary>
@@ -35,7 +31,7 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel Load_Edit_Page(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo)
         {
-            throw new NotImplementedException();
+            return NameEditPage(UserInfo, true, true);
         }
 
         /// <summary>
@@ -43,7 +39,7 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel EditEvent(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo)
         {
-            throw new NotImplementedException();
+            return NameSaveEvent(UserInfo, true, true, "update Inbox set Folder=@Name where UserGuid=@UserGuid and Folder=@Old");
         }
 
         /// <summary>
@@ -51,7 +47,9 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel DeleteEvent(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo, string DeleteFolder)
         {
-            throw new NotImplementedException();
+            return ActionExecute(ActionParameters("@UserGuid", UserInfo.UserGuid, "@Name", DeleteFolder),
+                "update Inbox set Folder='Inbox' where UserGuid=@UserGuid and Folder=@Name and Folder in (select FolderName from MailFolderList where UserGuid=@UserGuid)",
+                "delete from MailFolderList where UserGuid=@UserGuid and FolderName=@Name");
         }
 
         /// <summary>
@@ -59,7 +57,7 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static List<string> GetFolderNameList(string UserGuid, SqlDataFactory db)
         {
-            throw new NotImplementedException();
+            return OwnNameList(UserGuid, db, true);
         }
     }
 }

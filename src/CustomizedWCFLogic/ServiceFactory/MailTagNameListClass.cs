@@ -1,10 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Data;
-using System.Linq;
-using System.Text;
 using PublicFunctions;
-using SqlDataFactory = PublicFunctions.DBHelper.RawDBHelper.SqlDataFactory;
 using static CustomizedWCFLogic.ServiceFactory.WebMailEngine;
 
 namespace CustomizedWCFLogic.ServiceFactory
@@ -19,7 +13,7 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel Load_AddNew_Page(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo)
         {
-            throw new NotImplementedException();
+            return NameEditPage(UserInfo, false, false);
         }
 
         /// <summary>
@@ -27,7 +21,7 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel AddNewEvent(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo)
         {
-            throw new NotImplementedException();
+            return NameSaveEvent(UserInfo, false, false, null);
         }
 
         /// <summary>
@@ -35,7 +29,7 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel Load_Edit_Page(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo)
         {
-            throw new NotImplementedException();
+            return NameEditPage(UserInfo, false, true);
         }
 
         /// <summary>
@@ -43,7 +37,7 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel EditEvent(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo)
         {
-            throw new NotImplementedException();
+            return NameSaveEvent(UserInfo, false, true, "update MailTagList set TagName=@Name where UserGuid=@UserGuid and TagName=@Old");
         }
 
         /// <summary>
@@ -51,7 +45,8 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel DeleteEvent(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo, string DeleteTag)
         {
-            throw new NotImplementedException();
+            return ActionExecute(ActionParameters("@UserGuid", UserInfo.UserGuid, "@Name", DeleteTag),
+                "delete from MailTagList where UserGuid=@UserGuid and TagName=@Name", "delete from MailTagNameList where UserGuid=@UserGuid and TagName=@Name");
         }
     }
 }
