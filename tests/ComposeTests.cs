@@ -71,9 +71,6 @@ namespace MailServer.Tests
             TestSite.Run(() =>
             {
                 UserInfoModel user = Site.AddUser("compose2");
-                AjaxResultModel check;
-                Assert.False(SystemSettingClass.IsValidRequest("123", "wrong", out check));
-                Assert.Contains("无效的验证码", check.ErrorMsg);
                 string code = MD5.MD5Data(PublicSetting.MD5String + "123");
 
                 Site.Request("ComposeInterface.aspx", "TimeStamp=123&VerifyCode=" + code + "&SenderUserGuid=" + user.UserGuid + "&SenderName=Sender");

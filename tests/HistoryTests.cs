@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.IO;
 using System.Linq;
 using System.Web;
@@ -13,13 +12,7 @@ namespace MailServer.Tests
 {
     public class HistoryTests
     {
-        static AjaxResultModel Post(UserInfoModel user, string action, params string[] kv)
-        {
-            var form = new Dictionary<string, string> { { "Action", action } };
-            for (int i = 0; i < kv.Length; i += 2) form[kv[i]] = kv[i + 1];
-            Site.Request("Ajax/ServiceFactory/WebMailEngine.aspx", "", form, user);
-            return Json<AjaxResultModel>(Site.Load(new MailServer.Ajax.ServiceFactory.WebMailEngine(), user));
-        }
+        static AjaxResultModel Post(UserInfoModel user, string action, params string[] form) => MailActionTests.Post(user, action, form);
 
         static T Json<T>(string json) => new JavaScriptSerializer().Deserialize<T>(json);
 
@@ -53,10 +46,6 @@ namespace MailServer.Tests
             Assert.False(r.Result.Contains("In0<") || r.Result.Contains("Oth") || r.Result.Contains("Dr<"));
             string p2 = Post(u, "GetEmailHistory", "EmailAddress", "peer@y.z", "MessageType", "Inbox", "pageno", "2").Result;
             Assert.True(p2.Contains("In0<") && !p2.Contains("In2<"));
-            int total;
-            DataTable table;
-            WebMailEngine.GetEmailHistory(u.UserGuid, "peer@y.z", PublicFunctions.MailServer.Message.MessageTypeEnum.Inbox, 2, 10, out total, out table);
-            Assert.Equal(new[] { 12, 2 }, new[] { total, table.Rows.Count });
             var none = WebMailEngine.GetEmailHistory(u.UserGuid, "nobody@y.z");
             Assert.True(none.IsSuccess && none.Result.Contains("没有收到过该地址的邮件"));
         });

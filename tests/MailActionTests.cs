@@ -6,14 +6,10 @@ using Xunit;
 
 namespace MailServer.Tests
 {
-    /// <summary>
-    /// 邮件操作、自定义文件夹、标签、全文检索、垃圾邮件举报（经 Ajax/ServiceFactory/WebMailEngine.aspx）
-    /// </summary>
+    /// <summary>邮件操作、自定义文件夹、标签、全文检索、垃圾邮件举报（经 Ajax/ServiceFactory/WebMailEngine.aspx）</summary>
     public class MailActionTests
     {
-        /// <summary>
-        /// 以 user 身份向邮件处理页提交 Action 与表单字段（名称、值交替）
-        /// </summary>
+        /// <summary>以 user 身份向邮件处理页提交 Action 与表单字段（名称、值交替）</summary>
         public static AjaxResultModel Post(UserInfoModel user, string action, params string[] form)
         {
             Dictionary<string, string> data = new Dictionary<string, string> { { "Action", action } };

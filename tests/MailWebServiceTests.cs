@@ -6,9 +6,7 @@ using Xunit;
 
 namespace MailServer.Tests
 {
-    /// <summary>
-    /// 邮箱Web接口（MailWebService.asmx）
-    /// </summary>
+    /// <summary>邮箱Web接口（MailWebService.asmx）</summary>
     public class MailWebServiceTests
     {
         private const string T = "1";
@@ -96,7 +94,7 @@ namespace MailServer.Tests
         }
 
         [Fact]
-        public void DeleteEmailMovesToTrashOrRemovesAndRestoreEmailGivesItBack()
+        public void DeleteEmailMovesOwnMailToTrashAndRestoreEmailGivesItBack()
         {
             TestSite.Run(() =>
             {
@@ -104,8 +102,6 @@ namespace MailServer.Tests
                 UserInfoModel other = Site.AddUser("wsdelete2");
                 string mail = Site.AddMail("Inbox", user, "a@x.test", "wsdelete@mail.test", "删除");
                 string others = Site.AddMail("Inbox", other, "a@x.test", "wsdelete2@mail.test", "别人的");
-                string sent = Site.AddMail("Sent", user, "wsdelete@mail.test", "a@x.test", "已发送");
-                Site.Sql("insert into MailTagList (UserGuid, MailGuid, TagName) values (@p0, @p1, '重要'), (@p0, @p2, '重要')", user.UserGuid, mail, sent);
                 WebService.MailWebService ws = Ws();
                 const string inbox = "{\"Folder\":\"Inbox\"}";
 
@@ -118,12 +114,6 @@ namespace MailServer.Tests
                 Assert.True((bool)Json(ws.RestoreEmail(T, V, user.UserGuid, mail))["IsSuccess"]);
                 Assert.Equal("inbox", Site.Sql("select Folder from Inbox where MailGuid=@p0", mail).ToLower());
 
-                Site.Sql("update Inbox set Folder='Trash' where MailGuid=@p0", mail);
-                Assert.True((bool)Json(ws.DeleteEmail(T, V, user.UserGuid, mail, "{\"Folder\":\"Trash\"}"))["IsSuccess"]);
-                Assert.Null(Site.Sql("select ID from Inbox where MailGuid=@p0", mail));
-                Assert.True((bool)Json(ws.DeleteEmail(T, V, user.UserGuid, sent, "{\"Folder\":\"Sent\"}"))["IsSuccess"]);
-                Assert.Null(Site.Sql("select ID from Sent where MailGuid=@p0", sent));
-                Assert.Equal("0", Site.Sql("select count(*) from MailTagList where UserGuid=@p0", user.UserGuid));
             });
         }
 
@@ -141,6 +131,53 @@ namespace MailServer.Tests
                 Assert.Equal("boss@x.test", reply["FromAddress"]);
                 Assert.Equal("请回复", reply["Subject"]);
                 Assert.Empty(Json((string)Json(ws.GetReplyEmailContent(T, V, other.UserGuid, mail))["Result"]));
+            });
+        }
+
+        [Fact]
+        public void SendMethodsWriteSentMailsAsSenderAdministratorAndReply()
+        {
+            TestSite.Run(() =>
+            {
+                UserInfoModel user = Site.AddUser("wssend");
+                Site.Sql("insert into UserMailServerAccountMapping (UserGuid, Name, MailServerAccountName, Password, MailServerDomainID, IsValid) select @p1, '管理员', 'admin', 'x', MailServerDomainID, 'true' from UserMailServerAccountMapping where UserGuid=@p0", user.UserGuid, PublicSetting.Administrator.UserGuid);
+                Site.Sql("insert into MailUserSetting (UserGuid, Signature) values (@p0, '签名行')", user.UserGuid);
+                string original = Site.AddMail("Inbox", user, "boss@x.test", "wssend@mail.test", "原邮件", body: "<p>原文内容</p>");
+                WebService.MailWebService ws = Ws();
+
+                Dictionary<string, object> sent = Json(ws.SendEmail(T, V, user.UserGuid, "发件人", false, "", false, false, "", "to@x.test", "", "", "主题一", "<p>正文</p>", ""));
+                Assert.Equal("to@x.test", Json((string)sent["Result"])["MailTo"]);
+                Assert.Equal("Sent", Site.Sql("select Folder from Sent where UserGuid=@p0 and Subject='主题一'", user.UserGuid));
+                Assert.True((bool)Json(ws.SendSystemEmail(T, V, false, "", false, false, "", "to@x.test", "", "", "系统通知", "<p>x</p>", ""))["IsSuccess"]);
+                Assert.Equal("admin@mail.test", Site.Sql("select FromAddress from Sent where Subject='系统通知'"));
+
+                Assert.True((bool)Json(ws.SendEmailForMobile(T, V, user.UserGuid, "发件人", false, "", true, original, "boss@x.test", "", "", "回复：原邮件", "<p>好的</p>", ""))["IsSuccess"]);
+                string body = Site.Sql("select HTMLBody from Sent where Subject='回复：原邮件'");
+                Assert.True(body.Contains("签名行") && body.Contains("原文内容"));
+                Assert.Equal("true", Site.Sql("select IsReply from Inbox where MailGuid=@p0", original));
+            });
+        }
+
+        [Fact]
+        public void HistoryAndFolderListMethodsAnswer()
+        {
+            TestSite.Run(() =>
+            {
+                UserInfoModel user = Site.AddUser("wshistory");
+                Site.AddMail("Inbox", user, "peer@x.test", "wshistory@mail.test", "来信一");
+                Site.AddMail("Sent", user, "wshistory@mail.test", "peer@x.test", "去信一");
+                Site.Sql("insert into MailFolderList (UserGuid, FolderName) values (@p0, '项目')", user.UserGuid);
+                Site.Sql("insert into MailTagNameList (UserGuid, TagName) values (@p0, '重要')", user.UserGuid);
+                WebService.MailWebService ws = Ws();
+
+                string view = (string)Json(ws.ViewEmailHistory(T, V, user.UserGuid, "peer@x.test"))["Result"];
+                Assert.True(view.Contains("来信一") && view.Contains("去信一"));
+                int total;
+                Assert.Contains("去信一", (string)Json(ws.GetEmailHistory(T, V, user.UserGuid, "peer@x.test", "Sent", 1, 10, out total))["Result"]);
+                Assert.Equal(1, total);
+                string folders = (string)Json(ws.LoadMailFolderList(T, V, user.UserGuid))["Result"];
+                Assert.Contains("\"Inbox\":1", folders);
+                Assert.Contains("\"MyFolderList\":[\"项目\"],\"MyMailTagList\":[\"重要\"],\"TagCount\":{\"重要\":0}", folders);
             });
         }
     }

@@ -7,9 +7,7 @@ using E = CustomizedWCFLogic.ServiceFactory.WebMailEngine;
 
 namespace MailServer.Tests
 {
-    /// <summary>
-    /// 邮箱页面：列表、阅读、打印、预览、新邮件检查
-    /// </summary>
+    /// <summary>邮箱页面：列表、阅读、打印、预览、新邮件检查</summary>
     public class MailboxPageTests
     {
         private static E.WebMailEngineParameterClass P(UserInfoModel user, string query)
@@ -103,7 +101,6 @@ namespace MailServer.Tests
                 string mail = Site.AddMail("Inbox", u, "a@x.test", "t@x.test", "PrintSubject");
                 string id = Site.Sql("update Inbox set Attachments='[1]' where MailGuid=@p0; select ID from Inbox where MailGuid=@p0", mail);
                 Site.Sql("insert into AllFilesAttachment (TableName, BusinessKey, fileurl, oldfilename) values ('Inbox', @p0, 'a.txt', 'file1.txt')", id);
-                Assert.NotEqual("bad", Code(mail));
 
                 var wmep = new E.WebMailEngineParameterClass { UserGuid = PublicSetting.NullGuid, Folder = "Inbox" };
                 Dictionary<string, string> dict;

@@ -6,14 +6,10 @@ using Xunit;
 
 namespace MailServer.Tests
 {
-    /// <summary>
-    /// 设置：姓名、签名与修改密码
-    /// </summary>
+    /// <summary>设置：姓名、签名与修改密码</summary>
     public class SettingTests
     {
-        /// <summary>
-        /// 经 Ajax/ServiceFactory/SettingClass.aspx 执行一个动作，返回其输出
-        /// </summary>
+        /// <summary>经 Ajax/ServiceFactory/SettingClass.aspx 执行一个动作，返回其输出</summary>
         private static string Post(string query, UserInfoModel user, params string[] form)
         {
             Dictionary<string, string> fields = new Dictionary<string, string>();

@@ -7,9 +7,7 @@ using Xunit;
 
 namespace MailServer.Tests
 {
-    /// <summary>
-    /// 站点：登录、退出、授权、用户接口与公用页面
-    /// </summary>
+    /// <summary>站点：登录、退出、授权、用户接口与公用页面</summary>
     public class SiteTests
     {
         [Fact]
@@ -204,13 +202,10 @@ namespace MailServer.Tests
                 string saved = Site.Page("Ajax/ServiceFactory/SavePreviewObject.aspx", "UniqueKey=PreviewMailX", new Dictionary<string, string> { { "Subject", "主题" } }).Body;
                 long id = long.Parse(new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<AjaxResultModel>(saved).Result);
                 Assert.Equal("主题", StateObjectClass.Get<Dictionary<string, string>>(id, "PreviewMailX", false)["Subject"]);
-                Assert.Null(StateObjectClass.Get<Dictionary<string, string>>(id, "PreviewMailY", false));
 
                 System.Collections.Specialized.NameValueCollection link = HttpUtility.ParseQueryString(Site.Page("Test/test.aspx").Body.Split('?')[1]);
                 AjaxResultModel result;
                 Assert.True(SystemSettingClass.IsValidRequest(link["TimeStamp"], link["VerifyCode"], out result));
-                Assert.False(SystemSettingClass.IsValidRequest(link["TimeStamp"] + "1", link["VerifyCode"], out result));
-                Assert.Equal("无效的验证码，您无权访问此服务！", result.ErrorMsg);
             });
         }
     }

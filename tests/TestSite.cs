@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Web;
@@ -15,12 +16,12 @@ using Xunit;
 
 namespace MailServer.Tests
 {
-    /// <summary>
-    /// 测试站点：把 src/ 复制到临时目录，由结构文件建库，在 ASP.NET 宿主（ApplicationHost）中运行测试
-    /// </summary>
+    /// <summary>测试站点：把 src/ 复制到临时目录，由结构文件建库，在 ASP.NET 宿主（ApplicationHost）中运行测试</summary>
     public static class TestSite
     {
         private static readonly SiteHost Host;
+        private static readonly string Repo;
+        private static System.Diagnostics.Process licenseServer;
 
         static TestSite()
         {
@@ -31,8 +32,6 @@ namespace MailServer.Tests
             }
             Host = CreateHost();
         }
-
-        private static readonly string Repo;
 
         private static SiteHost CreateHost()
         {
@@ -59,9 +58,7 @@ namespace MailServer.Tests
             return (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", site);
         }
 
-        /// <summary>
-        /// 确保授权服务替身在运行（web.config 的 LicenseWebServiceURL 指向它）：没有时用 start.sh 启动站点，测试进程结束后停止
-        /// </summary>
+        /// <summary>确保授权服务替身在运行（web.config 的 LicenseWebServiceURL 指向它）：没有时用 start.sh 启动站点，测试进程结束后停止</summary>
         public static void StartLicenseServer()
         {
             if (licenseServer != null || Answers())
@@ -76,17 +73,12 @@ namespace MailServer.Tests
             }
         }
 
-        private static System.Diagnostics.Process licenseServer;
-
         private static bool Answers()
         {
             try
             {
-                using (System.Net.WebClient client = new System.Net.WebClient())
-                {
-                    client.DownloadString("http://127.0.0.1:8080/LicenseWebService/LicenseWebService.svc");
-                    return true;
-                }
+                new System.Net.WebClient().DownloadString("http://127.0.0.1:8080/LicenseWebService/LicenseWebService.svc");
+                return true;
             }
             catch (System.Net.WebException)
             {
@@ -106,9 +98,7 @@ namespace MailServer.Tests
             }
         }
 
-        /// <summary>
-        /// 在站点的应用程序域中运行测试（test 不能捕获外部变量）；isolated 时用一个新的站点副本（测试会改写 web.config 时）
-        /// </summary>
+        /// <summary>在站点的应用程序域中运行测试（test 不能捕获外部变量）；isolated 时用一个新的站点副本（测试会改写 web.config 时）</summary>
         public static void Run(Action test, bool isolated = false)
         {
             string error = (isolated ? CreateHost() : Host).Invoke(test);
@@ -119,9 +109,7 @@ namespace MailServer.Tests
         }
     }
 
-    /// <summary>
-    /// 站点应用程序域中的测试宿主
-    /// </summary>
+    /// <summary>站点应用程序域中的测试宿主：返回测试的异常文本</summary>
     public class SiteHost : MarshalByRefObject
     {
         public string Invoke(Action test)
@@ -147,9 +135,7 @@ namespace MailServer.Tests
         }
     }
 
-    /// <summary>
-    /// 站点应用程序域中使用的测试工具：数据库、用户、邮件、请求
-    /// </summary>
+    /// <summary>站点应用程序域中使用的测试工具：数据库、用户、邮件、请求</summary>
     public static class Site
     {
         private static string DataFile(string name)
@@ -157,17 +143,10 @@ namespace MailServer.Tests
             return Path.Combine(HttpRuntime.AppDomainAppPath, "App_Data", name);
         }
 
-        /// <summary>
-        /// 在应用数据库中执行SQL（@p0, @p1 ... 为参数），返回第一行第一列
-        /// </summary>
-        public static string Sql(string sql, params object[] values)
-        {
-            return SqlOn("ApplicationSetting.db", sql, values);
-        }
+        /// <summary>在应用数据库中执行SQL（@p0, @p1 ... 为参数），返回第一行第一列</summary>
+        public static string Sql(string sql, params object[] values) => SqlOn("ApplicationSetting.db", sql, values);
 
-        /// <summary>
-        /// 在指定数据库文件中执行SQL（bit 列按保存的文本返回）
-        /// </summary>
+        /// <summary>在指定数据库文件中执行SQL（bit 列按保存的文本返回）</summary>
         public static string SqlOn(string database, string sql, params object[] values)
         {
             using (SqliteConnection conn = new SqliteConnection("Data Source=" + DataFile(database)))
@@ -191,9 +170,7 @@ namespace MailServer.Tests
             }
         }
 
-        /// <summary>
-        /// 建立邮件域名与有效的用户邮箱映射，返回已登录的用户身份
-        /// </summary>
+        /// <summary>建立邮件域名与有效的用户邮箱映射，返回已登录的用户身份</summary>
         public static UserInfoModel AddUser(string accountName, string password = "123456", string domain = "mail.test")
         {
             if (Sql("select ID from MailServerDomain where DomainName=@p0", domain) == null)
@@ -219,9 +196,7 @@ namespace MailServer.Tests
             return user;
         }
 
-        /// <summary>
-        /// 以邮件服务器写入的方式放入一封邮件（table 为 Inbox 或 Sent），返回 MailGuid
-        /// </summary>
+        /// <summary>以邮件服务器写入的方式放入一封邮件（table 为 Inbox 或 Sent），返回 MailGuid</summary>
         public static string AddMail(string table, UserInfoModel user, string from, string to, string subject, string folder = null, string body = "<p>正文</p>", string date = null, bool isNew = true)
         {
             string mailGuid = Guid.NewGuid().ToString();
@@ -230,19 +205,15 @@ namespace MailServer.Tests
             return mailGuid;
         }
 
-        /// <summary>
-        /// 改变当前站点的一个 appSettings 值（只在内存中）
-        /// </summary>
+        /// <summary>改变当前站点的一个 appSettings 值（只在内存中）</summary>
         public static void SetAppSetting(string key, string value)
         {
             System.Collections.Specialized.NameValueCollection settings = System.Configuration.ConfigurationManager.AppSettings;
-            typeof(System.Collections.Specialized.NameObjectCollectionBase).GetProperty("IsReadOnly", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(settings, false);
+            typeof(System.Collections.Specialized.NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settings, false);
             settings[key] = value;
         }
 
-        /// <summary>
-        /// 设置当前请求（HttpContext.Current），供直接调用页面所调用的代码
-        /// </summary>
+        /// <summary>设置当前请求（HttpContext.Current），供直接调用页面所调用的代码</summary>
         public static HttpContext Request(string page, string query = "", Dictionary<string, string> form = null, UserInfoModel user = null, Dictionary<string, byte[]> files = null, string remoteAddress = "127.0.0.1")
         {
             HttpContext context = new HttpContext(new TestWorkerRequest(page, query, form, files, user, remoteAddress));
@@ -257,14 +228,11 @@ namespace MailServer.Tests
         public static string Load(System.Web.UI.Page page, UserInfoModel user = null)
         {
             HttpContext context = HttpContext.Current;
-            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
-            foreach (System.Reflection.FieldInfo field in typeof(System.Web.UI.Page).GetFields(flags))
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            foreach (FieldInfo field in typeof(System.Web.UI.Page).GetFields(flags))
             {
                 object value = field.FieldType == typeof(HttpContext) ? context : field.FieldType == typeof(HttpResponse) ? context.Response : field.FieldType == typeof(HttpRequest) ? (object)context.Request : null;
-                if (value != null)
-                {
-                    field.SetValue(page, value);
-                }
+                if (value != null) field.SetValue(page, value);
             }
             if (page.GetType().Assembly != typeof(App).Assembly)
             {
@@ -280,7 +248,7 @@ namespace MailServer.Tests
             {
                 page.GetType().GetMethod("Page_Load", flags).Invoke(page, new object[] { page, EventArgs.Empty });
             }
-            catch (System.Reflection.TargetInvocationException ex) when (ex.InnerException is ThreadAbortException)
+            catch (TargetInvocationException ex) when (ex.InnerException is ThreadAbortException)
             {
                 Thread.ResetAbort();
             }
@@ -288,9 +256,7 @@ namespace MailServer.Tests
             return ((TestWorkerRequest)((IServiceProvider)context).GetService(typeof(HttpWorkerRequest))).Body;
         }
 
-        /// <summary>
-        /// 经 ASP.NET 管道请求页面，返回响应
-        /// </summary>
+        /// <summary>经 ASP.NET 管道请求页面，返回响应</summary>
         public static TestWorkerRequest Page(string page, string query = "", Dictionary<string, string> form = null, UserInfoModel user = null, Dictionary<string, byte[]> files = null, string remoteAddress = "127.0.0.1")
         {
             TestWorkerRequest wr = new TestWorkerRequest(page, query, form, files, user, remoteAddress);
@@ -300,9 +266,7 @@ namespace MailServer.Tests
         }
     }
 
-    /// <summary>
-    /// 模拟请求：GET、POST 表单、multipart 上传、登录 Cookie，并记录响应
-    /// </summary>
+    /// <summary>模拟请求：GET、POST 表单、multipart 上传、登录 Cookie，并记录响应</summary>
     public class TestWorkerRequest : SimpleWorkerRequest
     {
         private readonly byte[] body;
@@ -351,14 +315,8 @@ namespace MailServer.Tests
             }
         }
 
-        /// <summary>
-        /// 响应内容
-        /// </summary>
         public string Body { get { return Encoding.UTF8.GetString(output.ToArray()); } }
 
-        /// <summary>
-        /// 重定向地址
-        /// </summary>
         public string Location { get { string v; Headers.TryGetValue("Location", out v); return v; } }
 
         public override string GetUriPath() { return path; }

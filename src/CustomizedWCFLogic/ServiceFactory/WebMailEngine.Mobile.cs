@@ -119,28 +119,15 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static AjaxResultModel DeleteEmailForMobile(WebMailEngineParameterClass WebMailEngineParameter, string UserGuid, string MailGuid, bool IsRealDelete)
         {
-            AjaxResultModel result = new AjaxResultModel();
-            string table = WebMailEngineParameter.MessageType.ToString();
-            string trash = SystemFolder(ProjectSetting.SystemFolderEnum.Trash);
-            Dictionary<string, object> p = new Dictionary<string, object> { { "@UserGuid", UserGuid }, { "@MailGuid", MailGuid }, { "@Trash", trash } };
             using (SqlDataFactory db = OpenDB())
             {
-                Dictionary<string, string> mail = db.GetCellRowDictionary("select Folder from " + table + " where MailGuid=@MailGuid and UserGuid=@UserGuid", p);
-                if (Check.IsNull(MailGuid) || mail.Count == 0)
+                if (Check.IsNull(MailGuid) || Check.IsNull(db.GetCellFieldValue("ID", "select ID from " + WebMailEngineParameter.MessageType + " where MailGuid=@MailGuid and UserGuid=@UserGuid",
+                    new Dictionary<string, object> { { "@UserGuid", UserGuid }, { "@MailGuid", MailGuid } })))
                 {
-                    result.ErrorMsg = "对不起，邮件记录不存在！";
-                }
-                else if (table == "Inbox" && !IsRealDelete && !string.Equals(mail["Folder"], trash, StringComparison.OrdinalIgnoreCase))
-                {
-                    result.IsSuccess = db.ExecuteSQLBool("update Inbox set Folder=@Trash where MailGuid=@MailGuid and UserGuid=@UserGuid", p);
-                }
-                else
-                {
-                    result.IsSuccess = db.ExecuteSQLBool("delete from " + table + " where MailGuid=@MailGuid and UserGuid=@UserGuid", p)
-                        && db.ExecuteSQLBool("delete from MailTagList where MailGuid=@MailGuid and UserGuid=@UserGuid", p);
+                    return new AjaxResultModel { ErrorMsg = "对不起，邮件记录不存在！" };
                 }
             }
-            return result;
+            return DeleteEmail(WebMailEngineParameter, new UserInfoModel { UserGuid = UserGuid }, MailGuid, IsRealDelete);
         }
 
         #endregion
