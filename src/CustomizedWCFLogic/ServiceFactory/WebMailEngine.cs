@@ -237,14 +237,6 @@ namespace CustomizedWCFLogic.ServiceFactory
         }
 
         /// <summary>
-        /// 用户的名称列表（自定义文件夹或标签名）
-        /// </summary>
-        private static List<string> NameList(SqlDataFactory db, string Sql, string UserGuid)
-        {
-            return db.GetDataTable(Sql, new Dictionary<string, object> { { "@UserGuid", UserGuid } }).Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToList();
-        }
-
-        /// <summary>
         /// 来往邮件链接
         /// </summary>
         private static string ContactLink(string Address)
@@ -266,8 +258,8 @@ namespace CustomizedWCFLogic.ServiceFactory
                 {
                     unread[row[0].ToString()] = ConvertData.ConvertInt(row[1].ToString());
                 }
-                folders = NameList(db, "select FolderName from MailFolderList where UserGuid=@UserGuid order by ID", UserInfo.UserGuid);
-                tags = NameList(db, "select TagName from MailTagNameList where UserGuid=@UserGuid order by ID", UserInfo.UserGuid);
+                folders = MailFolderListClass.GetFolderNameList(UserInfo.UserGuid, db);
+                tags = MailTagListClass.GetMailTagList(UserInfo.UserGuid, db);
             }
             bool isTag = !Check.IsNull(WebMailEngineParameter.Tag);
             Func<string, string, string, bool, string> item = (url, text, count, current) => "<li" + (current ? " class='Current'" : "") + "><a href=\"" + Html(url) + "\">" + Html(text) + "</a>" + count + "</li>";
@@ -320,7 +312,7 @@ namespace CustomizedWCFLogic.ServiceFactory
                 List<string> folders;
                 using (SqlDataFactory db = OpenDB())
                 {
-                    folders = NameList(db, "select FolderName from MailFolderList where UserGuid=@UserGuid order by ID", UserInfo.UserGuid);
+                    folders = MailFolderListClass.GetFolderNameList(UserInfo.UserGuid, db);
                 }
                 sb.Append("<select class='MoveFolderSelect' onchange=\"" + Html("if(this.value){" + act("'MoveFolder',MoveFolder:this.value").Substring(11) + "}") + "\"><option value=''>移动到…</option><option value='Inbox'>收件箱</option>");
                 foreach (string f in folders)
@@ -346,30 +338,16 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// </summary>
         public static string GetEmailList(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo, out string ErrorMsg)
         {
-            ErrorMsg = "";
-            Dictionary<string, object> p = new Dictionary<string, object>();
-            string where = MailListWhere(WebMailEngineParameter, p);
-            p["@UserGuid"] = UserInfo.UserGuid;
-            string table = WebMailEngineParameter.MessageType.ToString();
+            WebMailEngineParameter.UserGuid = UserInfo.UserGuid;
             bool isSent = WebMailEngineParameter.MessageType == MessageTypeEnum.Sent;
-            int size = WebMailEngineParameter.PageSize, page = WebMailEngineParameter.PageNo;
-            long total;
-            System.Data.DataTable dt;
-            using (SqlDataFactory db = OpenDB())
-            {
-                total = ConvertData.ConvertLong(db.GetCellFieldValue("N", "select count(*) as N from " + table + " where " + where, p));
-                p["@Limit"] = size;
-                p["@Offset"] = (long)(page - 1) * size;
-                dt = db.GetDataTable("select MailGuid, MailFrom, FromAddress, MailTo, Subject, Date, IsNew, IsStar from " + table + " where " + where + MailListOrder + " limit @Limit offset @Offset", p);
-            }
+            int size = WebMailEngineParameter.PageSize, page = WebMailEngineParameter.PageNo, total, attach, all;
+            System.Data.DataTable dt = GetEmailListForMobile(WebMailEngineParameter, out ErrorMsg, out total, out attach, out all);
             if (dt.Rows.Count == 0)
             {
-                ErrorMsg = "此文件夹中没有邮件！";
                 return "<div class='AlertMsgDIVNew'>" + ErrorMsg + "</div>";
             }
 
             StringBuilder sb = new StringBuilder("<table class='MailListTable'><tr><th><input type='checkbox' data-checkall='MailGuid' /></th><th></th><th>" + (isSent ? "收件人" : "发件人") + "</th><th>主题</th><th>时间</th></tr>");
-            long rowIndex = (long)(page - 1) * size;
             foreach (System.Data.DataRow row in dt.Rows)
             {
                 string guid = row["MailGuid"].ToString(), subject = row["Subject"].ToString();
@@ -380,12 +358,12 @@ namespace CustomizedWCFLogic.ServiceFactory
                 sb.Append("<td><input type='checkbox' name='MailGuid' value=\"" + Html(guid) + "\" /></td>");
                 sb.Append("<td class='" + (star ? "Star" : "NoStar") + "'>" + (star ? "★" : "☆") + "</td>");
                 sb.Append("<td>" + Html(who) + "</td>");
-                sb.Append("<td><a href=\"" + Html(ReadMailURL(WebMailEngineParameter, guid, ++rowIndex)) + "\">" + Html(Check.IsNull(subject) ? "(无主题)" : subject) + "</a></td>");
+                sb.Append("<td><a href=\"" + Html(ReadMailURL(WebMailEngineParameter, guid, Convert.ToInt64(row["RowIndex"]))) + "\">" + Html(Check.IsNull(subject) ? "(无主题)" : subject) + "</a></td>");
                 sb.Append("<td>" + (DateTime.TryParse(row["Date"].ToString(), out date) ? ConvertData.GetDisplayDate(date) : Html(row["Date"].ToString())) + "</td></tr>");
             }
             sb.Append("</table>");
 
-            long pages = (total + size - 1) / size;
+            int pages = (total + size - 1) / size;
             string pageURL = "WebMail.aspx?" + ListQuery(WebMailEngineParameter) + "&PageNo=";
             sb.Append("<div class='PagerDIV'>共 " + total + " 封，第 " + page + "/" + pages + " 页");
             if (page > 1)
@@ -444,23 +422,16 @@ namespace CustomizedWCFLogic.ServiceFactory
         public static string GetReadEmailToolBarHTML(WebMailEngineParameterClass WebMailEngineParameter, UserInfoModel UserInfo, string MailGuid, string VerifyCode, long RowIndex, out string ContactHTML)
         {
             string table = WebMailEngineParameter.MessageType.ToString(), previous = "", next = "";
-            Dictionary<string, object> p = new Dictionary<string, object>();
-            string where = MailListWhere(WebMailEngineParameter, p);
-            p["@UserGuid"] = UserInfo.UserGuid;
-            p["@MailGuid"] = MailGuid;
+            long previousRow = 0, nextRow = 0;
+            int total;
+            WebMailEngineParameter.UserGuid = UserInfo.UserGuid;
             using (SqlDataFactory db = OpenDB())
             {
-                ContactHTML = ContactLink(db.GetCellFieldValue("FromAddress", "select FromAddress from " + table + " where MailGuid=@MailGuid and UserGuid=@UserGuid", p));
-                string sql = "select MailGuid from " + table + " where " + where + MailListOrder + " limit 1 offset @Offset";
-                if (RowIndex > 1)
-                {
-                    p["@Offset"] = RowIndex - 2;
-                    previous = db.GetCellFieldValue("MailGuid", sql, p);
-                }
+                ContactHTML = ContactLink(db.GetCellFieldValue("FromAddress", "select FromAddress from " + table + " where MailGuid=@MailGuid and UserGuid=@UserGuid",
+                    new Dictionary<string, object> { { "@UserGuid", UserInfo.UserGuid }, { "@MailGuid", MailGuid } }));
                 if (RowIndex > 0)
                 {
-                    p["@Offset"] = RowIndex;
-                    next = db.GetCellFieldValue("MailGuid", sql, p);
+                    GetPreviousNextMailGuidForMobile(db, WebMailEngineParameter, RowIndex, out previousRow, out previous, out nextRow, out next, out total);
                 }
             }
             string related = "Compose.aspx?Action={0}&RelatedMailGuid=" + Url(MailGuid);
@@ -473,11 +444,11 @@ namespace CustomizedWCFLogic.ServiceFactory
                 + "&VerifyCode=" + ProjectSetting.BlindLink.GenerateViewMailVerifyCodeNotLogin(MailGuid)) + ")"));
             if (!Check.IsNull(previous))
             {
-                sb.Append(Btn(ButtonType.普通, "上一封", ReadMailURL(WebMailEngineParameter, previous, RowIndex - 1)));
+                sb.Append(Btn(ButtonType.普通, "上一封", ReadMailURL(WebMailEngineParameter, previous, previousRow)));
             }
             if (!Check.IsNull(next))
             {
-                sb.Append(Btn(ButtonType.普通, "下一封", ReadMailURL(WebMailEngineParameter, next, RowIndex + 1)));
+                sb.Append(Btn(ButtonType.普通, "下一封", ReadMailURL(WebMailEngineParameter, next, nextRow)));
             }
             sb.Append("</div>");
             return sb.ToString();
