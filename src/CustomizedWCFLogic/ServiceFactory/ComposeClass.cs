@@ -167,7 +167,7 @@ namespace CustomizedWCFLogic.ServiceFactory
                 foreach (string address in addresses)
                 {
                     Match named = Regex.Match(address, @"<([^<>]*)>$");
-                    if (!Regex.IsMatch(named.Success ? named.Groups[1].Value.Trim() : address, @"^[\w.+'-]+@[\w-]+(\.[\w-]+)*$"))
+                    if (!IsEmailAddress(named.Success ? named.Groups[1].Value.Trim() : address))
                     {
                         result.ErrorMsg = "邮件地址格式不正确：" + address;
                         return result;
@@ -256,7 +256,7 @@ namespace CustomizedWCFLogic.ServiceFactory
             {
                 signature = db.GetCellFieldValue("Signature", "select Signature from MailUserSetting where UserGuid=@UserGuid", new Dictionary<string, object> { { "@UserGuid", UserGuid } });
             }
-            return Check.IsNull(signature) ? "" : "<div class='MailSignature'>" + Html(signature).Replace("\r\n", "\n").Replace("\n", "<br />") + "</div>";
+            return Check.IsNull(signature) ? "" : GetSing(signature).Result;
         }
 
         /// <summary>

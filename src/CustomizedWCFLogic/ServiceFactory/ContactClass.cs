@@ -244,7 +244,7 @@ namespace CustomizedWCFLogic.ServiceFactory
                 {
                     p["@" + field] = Get(field);
                 }
-                Error = Error ?? (Check.IsNull(p["@Name"]) ? "请输入联系人姓名！" : !Regex.IsMatch((string)p["@EmailAddress"], @"^[\w.+-]+@[\w-]+(\.[\w-]+)+$") ? "邮件地址格式不正确！" : null);
+                Error = Error ?? (Check.IsNull(p["@Name"]) ? "请输入联系人姓名！" : !IsEmailAddress((string)p["@EmailAddress"]) ? "邮件地址格式不正确！" : null);
                 return p;
             }
 

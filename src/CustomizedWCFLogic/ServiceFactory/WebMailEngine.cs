@@ -164,6 +164,14 @@ namespace CustomizedWCFLogic.ServiceFactory
         internal const string MailListOrder = " order by Date desc, ID desc";
 
         /// <summary>
+        /// 是否格式正确的邮件地址
+        /// </summary>
+        internal static bool IsEmailAddress(string Address)
+        {
+            return System.Text.RegularExpressions.Regex.IsMatch(Address ?? "", @"^[\w.+'-]+@[\w-]+(\.[\w-]+)+$");
+        }
+
+        /// <summary>
         /// HTML 编码
         /// </summary>
         internal static string Html(string Text)
