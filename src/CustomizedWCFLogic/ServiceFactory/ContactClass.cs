@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using PublicFunctions;
 using PublicFunctions.Button;
 using SqlDataFactory = PublicFunctions.DBHelper.RawDBHelper.SqlDataFactory;
