@@ -21,22 +21,22 @@ namespace MailServer.Tests
             return new JavaScriptSerializer().Deserialize<AjaxResultModel>(Site.Load(new MailServer.Ajax.ServiceFactory.WebMailEngine(), user));
         }
 
-        public static string Ok(UserInfoModel user, string action, params string[] form)
+        private static string Ok(UserInfoModel user, string action, params string[] form)
         {
             AjaxResultModel r = Post(user, action, form);
             Assert.True(r.IsSuccess, r.ErrorMsg);
             return r.Result;
         }
 
-        public static string Mail(UserInfoModel user, string folder = "Inbox") => Site.AddMail(folder == "Sent" ? "Sent" : "Inbox", user, "from@out.test", "to@mail.test", "Lottery", folder);
+        private static string Mail(UserInfoModel user, string folder = "Inbox") => Site.AddMail(folder == "Sent" ? "Sent" : "Inbox", user, "from@out.test", "to@mail.test", "Lottery", folder);
 
-        public static string Folder(string mail) => Site.Sql("select Folder from Inbox where MailGuid=@p0", mail);
+        private static string Folder(string mail) => Site.Sql("select Folder from Inbox where MailGuid=@p0", mail);
 
-        public static string Tags(string mail) => Site.Sql("select group_concat(TagName) from (select TagName from MailTagList where MailGuid=@p0 order by TagName)", mail);
+        private static string Tags(string mail) => Site.Sql("select group_concat(TagName) from (select TagName from MailTagList where MailGuid=@p0 order by TagName)", mail);
 
-        public static string Id(UserInfoModel user, string name) => Site.Sql("select ID from MailFolderList where UserGuid=@p0 and FolderName=@p1 union select ID from MailTagNameList where UserGuid=@p0 and TagName=@p1", user.UserGuid, name);
+        private static string Id(UserInfoModel user, string name) => Site.Sql("select ID from MailFolderList where UserGuid=@p0 and FolderName=@p1 union select ID from MailTagNameList where UserGuid=@p0 and TagName=@p1", user.UserGuid, name);
 
-        public static void Tag(UserInfoModel user, string mail, string tag) => Site.Sql("insert into MailTagList (UserGuid, MailGuid, TagName) values (@p0, @p1, @p2)", user.UserGuid, mail, tag);
+        private static void Tag(UserInfoModel user, string mail, string tag) => Site.Sql("insert into MailTagList (UserGuid, MailGuid, TagName) values (@p0, @p1, @p2)", user.UserGuid, mail, tag);
 
         [Fact]
         public void MarkReadStarAndAllRead() => TestSite.Run(() =>
