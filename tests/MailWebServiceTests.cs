@@ -113,7 +113,6 @@ namespace MailServer.Tests
 
                 Assert.True((bool)Json(ws.RestoreEmail(T, V, user.UserGuid, mail))["IsSuccess"]);
                 Assert.Equal("inbox", Site.Sql("select Folder from Inbox where MailGuid=@p0", mail).ToLower());
-
             });
         }
 

@@ -29,18 +29,16 @@ namespace CustomizedWCFLogic.ServiceFactory
         private static AjaxResultModel Done(string Result) => new AjaxResultModel { IsSuccess = true, Result = Result };
         /// <summary>联系组的验证码（Contact.aspx 交给页面脚本的 VerifyCode）</summary>
         private static string GetVerifyCode(string UserGuid, long CategoryID) => MD5.MD5Data(PublicSetting.MD5String + UserGuid + CategoryID);
-        private static bool Exec(SqlDataFactory db, string Sql, params object[] KeyValues) => db.ExecuteSQLBool(Sql, P(KeyValues));
-
-        private static Dictionary<string, object> P(params object[] KeyValues) => Enumerable.Range(0, KeyValues.Length / 2).ToDictionary(i => (string)KeyValues[2 * i], i => KeyValues[2 * i + 1]);
+        private static bool Exec(SqlDataFactory db, string Sql, params object[] KeyValues) => db.ExecuteSQLBool(Sql, ActionParameters(KeyValues));
 
         private static DataTable Table(string Sql, params object[] KeyValues)
         {
-            using (SqlDataFactory db = OpenDB()) return db.GetDataTable(Sql, P(KeyValues));
+            using (SqlDataFactory db = OpenDB()) return db.GetDataTable(Sql, ActionParameters(KeyValues));
         }
 
         private static Dictionary<string, string> Row(string Sql, params object[] KeyValues)
         {
-            using (SqlDataFactory db = OpenDB()) return db.GetCellRowDictionary(Sql, P(KeyValues), true);
+            using (SqlDataFactory db = OpenDB()) return db.GetCellRowDictionary(Sql, ActionParameters(KeyValues), true);
         }
 
         /// <summary>没有错误时执行操作</summary>
@@ -238,7 +236,7 @@ namespace CustomizedWCFLogic.ServiceFactory
             /// <summary>读取并检查提交的联系人，返回参数（@U、@ID 与各字段）</summary>
             private static Dictionary<string, object> GetContact(UserInfoModel UserInfo, ref string Error)
             {
-                Dictionary<string, object> p = P("@U", UserInfo.UserGuid, "@ID", GetID("ID"));
+                Dictionary<string, object> p = ActionParameters("@U", UserInfo.UserGuid, "@ID", GetID("ID"));
                 foreach (string field in Fields)
                 {
                     p["@" + field] = Get(field);
