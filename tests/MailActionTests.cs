@@ -134,47 +134,36 @@ namespace MailServer.Tests
         });
 
         [Fact]
-        public void MissingFieldsGiveRequiredParameterMessage() => TestSite.Run(() =>
+        public void MissingDuplicateAndSystemNamesRefused() => TestSite.Run(() =>
         {
-            UserInfoModel u = Site.AddUser("act_missing");
+            UserInfoModel u = Site.AddUser("act_dup"), o = Site.AddUser("act_dup_other");
             Assert.Equal("必要参数缺失！", Post(u, "MailFolderAddNewEvent", "FolderName", " ").ErrorMsg);
             Assert.Equal("必要参数缺失！", Post(u, "MailTagNameAddNewEvent").ErrorMsg);
             Assert.Equal("必要参数缺失！", Post(u, "MailFolderEditEvent", "FolderName", "X").ErrorMsg);
             Assert.Equal("必要参数缺失！", Post(u, "LoadMailTagNameEditPage").ErrorMsg);
-            Assert.Null(Id(u, "X"));
-        });
-
-        [Fact]
-        public void DuplicateNamesRefused() => TestSite.Run(() =>
-        {
-            UserInfoModel u = Site.AddUser("act_dup"), o = Site.AddUser("act_dup_other");
             Ok(u, "MailFolderAddNewEvent", "FolderName", "Work");
             Ok(u, "MailFolderAddNewEvent", "FolderName", "Home");
             Ok(u, "MailTagNameAddNewEvent", "TagName", "Red");
             Assert.Equal("文件夹名称已存在！", Post(u, "MailFolderAddNewEvent", "FolderName", "work").ErrorMsg);
             Assert.Equal("文件夹名称已存在！", Post(u, "MailFolderEditEvent", "ID", Id(u, "Home"), "FolderName", "Work").ErrorMsg);
             Assert.Equal("标签名称已存在！", Post(u, "MailTagNameAddNewEvent", "TagName", "red").ErrorMsg);
-            Ok(o, "MailFolderAddNewEvent", "FolderName", "Work");
-            Assert.Equal("3|1", Site.Sql("select count(*)||'|'||(select count(*) from MailTagNameList where UserGuid=@p0) from MailFolderList where UserGuid in (@p0, @p1)", u.UserGuid, o.UserGuid));
-        });
-
-        [Fact]
-        public void SystemFolderNamesRefused() => TestSite.Run(() =>
-        {
-            UserInfoModel u = Site.AddUser("act_system");
             Assert.False(Post(u, "MailFolderAddNewEvent", "FolderName", "trash").IsSuccess);
             Assert.False(Post(u, "MailFolderAddNewEvent", "FolderName", "INBOX").IsSuccess);
-            Assert.Null(Id(u, "trash") ?? Id(u, "Inbox"));
+            Ok(o, "MailFolderAddNewEvent", "FolderName", "Work");
+            Assert.Equal("3|1", Site.Sql("select count(*)||'|'||(select count(*) from MailTagNameList where UserGuid=@p0) from MailFolderList where UserGuid in (@p0, @p1)", u.UserGuid, o.UserGuid));
             string m = Mail(u, "Spam");
             Post(u, "MailFolderDeleteEvent", "DeleteFolder", "Spam");
             Assert.Equal("Spam", Folder(m));
         });
 
         [Fact]
-        public void OtherUsersMailsUntouched() => TestSite.Run(() =>
+        public void OtherUsersMailsFoldersAndTagsUntouched() => TestSite.Run(() =>
         {
             UserInfoModel u = Site.AddUser("act_own"), o = Site.AddUser("act_own_other");
-            string m = Mail(o), g = Mail(u) + "," + m;
+            Ok(o, "MailFolderAddNewEvent", "FolderName", "Mine");
+            Ok(o, "MailTagNameAddNewEvent", "TagName", "Own");
+            string id = Id(o, "Mine"), n = Mail(o, "Mine"), m = Mail(o), g = Mail(u) + "," + m;
+            Tag(o, n, "Own");
             Ok(u, "MailTagNameAddNewEvent", "TagName", "Red");
             foreach (string action in new[] { "MarkRead", "MarkStar", "MoveFolder", "SaveMailTagListEvent", "SubmitMailSpamReport", "DeleteEmail", "RealDeleteEmail" })
             {
@@ -183,21 +172,11 @@ namespace MailServer.Tests
             Ok(u, "ClearFolder", "ClearFolder", "Inbox");
             Assert.Equal("Inbox|true|false", Site.Sql("select Folder||'|'||IsNew||'|'||IsStar from Inbox where MailGuid=@p0", m));
             Assert.Null(Tags(m) ?? Site.Sql("select ID from MailSpamReport where MailGuid=@p0", m));
-        });
-
-        [Fact]
-        public void OtherUsersFoldersAndTagsUntouched() => TestSite.Run(() =>
-        {
-            UserInfoModel u = Site.AddUser("act_names"), o = Site.AddUser("act_names_other");
-            Ok(o, "MailFolderAddNewEvent", "FolderName", "Mine");
-            Ok(o, "MailTagNameAddNewEvent", "TagName", "Own");
-            string id = Id(o, "Mine"), m = Mail(o, "Mine");
-            Tag(o, m, "Own");
             Assert.False(Post(u, "MailFolderEditEvent", "ID", id, "FolderName", "Stolen").IsSuccess);
             Post(u, "MailFolderDeleteEvent", "DeleteFolder", "Mine");
             Post(u, "MailTagNameDeleteEvent", "DeleteTag", "Own");
             Assert.Equal(id, Id(o, "Mine"));
-            Assert.Equal("Mine|Own", Folder(m) + "|" + Tags(m));
+            Assert.Equal("Mine|Own", Folder(n) + "|" + Tags(n));
         });
     }
 }

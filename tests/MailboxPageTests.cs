@@ -52,6 +52,13 @@ namespace MailServer.Tests
                 string menu = E.GetPageLeftMenuMailHTML(P(u, "Folder=Inbox"), u);
                 Assert.Contains("(2)", menu);
                 Assert.True(menu.Contains("项目") && menu.Contains("重要"), menu);
+
+                // 标签按钮只在收件箱，标签视图无全部已读；关键字查纯文本
+                string bar = E.GetToolBarHTML(P(u, "Tag=%e9%87%8d%e8%a6%81"), u);
+                Assert.True(bar.Contains("LoadAdminMailTagPage") && !bar.Contains("MarkAllRead"), bar);
+                Assert.DoesNotContain("LoadAdminMailTagPage", E.GetToolBarHTML(P(u, "Folder=Sent"), u));
+                Site.Sql("update Inbox set HTMLBody='' where MailGuid=@p0", Site.AddMail("Inbox", u, "d@x.test", "t@x.test", "PlainText", body: "banana"));
+                Assert.Contains("PlainText", E.GetEmailList(P(u, "Keyword=banana"), u, out err));
             });
         }
 

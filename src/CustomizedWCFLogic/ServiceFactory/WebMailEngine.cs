@@ -153,7 +153,7 @@ namespace CustomizedWCFLogic.ServiceFactory
             if (!Check.IsNull(WebMailEngineParameter.Keyword))
             {
                 Parameters["@Keyword"] = "%" + WebMailEngineParameter.Keyword + "%";
-                where += " and (Subject like @Keyword or MailFrom like @Keyword or FromAddress like @Keyword or MailTo like @Keyword or HTMLBody like @Keyword)";
+                where += " and (Subject like @Keyword or MailFrom like @Keyword or FromAddress like @Keyword or MailTo like @Keyword or HTMLBody like @Keyword or Body like @Keyword)";
             }
             return where;
         }
@@ -329,12 +329,12 @@ namespace CustomizedWCFLogic.ServiceFactory
                 }
                 sb.Append("</select>");
                 sb.Append(Btn(ButtonType.普通, "举报垃圾邮件", "javascript:LoadDialog('" + AjaxURL + "',{Action:'LoadMailSpamReportPage',MailGuidList:GetCheckedValues('MailGuid')})"));
+                sb.Append(Btn(ButtonType.普通, "标签", "javascript:LoadDialog('" + AjaxURL + "',{Action:'LoadAdminMailTagPage',AdminMailGuid:GetCheckedValues('MailGuid')})"));
+                sb.Append(Btn(ButtonType.普通, "取消标签", act("'BulkCancelAllTag'")));
             }
-            sb.Append(Btn(ButtonType.普通, "标签", "javascript:LoadDialog('" + AjaxURL + "',{Action:'LoadAdminMailTagPage',AdminMailGuid:GetCheckedValues('MailGuid')})"));
-            sb.Append(Btn(ButtonType.普通, "取消标签", act("'BulkCancelAllTag'")));
-            sb.Append(Btn(ButtonType.普通, "全部标为已读", act("'MarkAllRead'")));
             if (!isTag)
             {
+                sb.Append(Btn(ButtonType.普通, "全部标为已读", act("'MarkAllRead'")));
                 sb.Append(Btn(ButtonType.普通, "清空", "javascript:if(confirm('确定要清空此文件夹中的全部邮件吗？')){" + Post("Action:'ClearFolder',ClearFolder:" + Js(folder), "location.reload();").Substring(11) + "}"));
             }
             sb.Append("</div>");
