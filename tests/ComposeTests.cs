@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using CustomizedWCFLogic.ServiceFactory;
 using PublicFunctions;
 using Xunit;
@@ -66,7 +68,7 @@ namespace MailServer.Tests
         }
 
         [Fact]
-        public void ComposeInterfaceClientMode()
+        public void ComposeInterfaceClientModeAndSendEmailInterfaceNeedsSender()
         {
             TestSite.Run(() =>
             {
@@ -81,6 +83,16 @@ namespace MailServer.Tests
                 {
                     Assert.Contains("name='" + field + "'", result.Result);
                 }
+
+                Dictionary<string, string> form = Form("MailTo", "bob@mail.test", "Subject", "From client", "HTMLBody", "hi");
+                Site.Request("Ajax/ServiceFactory/SendEmailInterface.aspx", "", form);
+                Assert.Contains("必要参数缺失！", Site.Load(new MailServer.Ajax.ServiceFactory.SendEmailInterface()));
+
+                form["SenderUserGuid"] = user.UserGuid;
+                form["SenderName"] = "Client Sender";
+                Site.Request("Ajax/ServiceFactory/SendEmailInterface.aspx", "", form);
+                Assert.Contains("\"IsSuccess\":true", Site.Load(new MailServer.Ajax.ServiceFactory.SendEmailInterface()));
+                Assert.Equal("Client Sender|compose2@mail.test", Site.Sql("select MailFrom||'|'||FromAddress from Sent where UserGuid=@p0", user.UserGuid));
             });
         }
 
@@ -91,15 +103,21 @@ namespace MailServer.Tests
             {
                 UserInfoModel user = Site.AddUser("compose3");
                 string inbox = Site.AddMail("Inbox", user, "bob@mail.test", "compose3@mail.test", "Question");
-                Site.Sql("insert into AllFilesAttachment (TableName, fileurl, Initiateuserguid) values ('', 'a.txt', @p0)", user.UserGuid);
-                string att = Site.Sql("select max(attachmentid) from AllFilesAttachment");
+                // 经写信页的上传表单上传两个附件
+                string page = Compose("", user);
+                Site.Request("Interface/UploadFile.aspx", "", Regex.Matches(page.Substring(page.IndexOf("ComposeUploadForm")), "name='(\\w+)' value='([^']*)'").Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value),
+                    user, new Dictionary<string, byte[]> { { "one.txt", new byte[1] }, { "two.txt", new byte[2] } });
+                string uploaded = Site.Load(new MailServer.Interface.UploadFile(), user);
+                Assert.StartsWith("<script>window.parent.ComposeMail.Uploaded('ComposeUploadForm',", uploaded);
+                string att = string.Join(",", Regex.Matches(uploaded, "AttachmentidList\\|(\\d+)\\|").Cast<Match>().Select(m => m.Groups[1].Value));
                 string json = Send(Form("MailTo", "Bob <bob@mail.test>; carol@mail.test", "Subject", "回复：Question", "HTMLBody", "<p>答复</p>",
                     "AttachmentidList", att, "IsDraft", "false", "IsReply", "true", "RelatedMailGuid", inbox), user);
                 Assert.Contains("\"IsSuccess\":true", json);
                 string guid = Site.Sql("select MailGuid from Sent where UserGuid=@p0", user.UserGuid);
                 Assert.Contains(guid, json);
                 Assert.Equal("Sent|compose3的名字|compose3@mail.test|答复|[" + att + "]|false|1", Site.Sql("select Folder||'|'||MailFrom||'|'||FromAddress||'|'||Body||'|'||Attachments||'|'||IsDelivery||'|'||(Size>0) from Sent where MailGuid=@p0", guid));
-                Assert.Equal("Sent", Site.Sql("select TableName from AllFilesAttachment where attachmentid=@p0 and BusinessKey=(select MailServerMessageID from Sent where MailGuid=@p1)", att, guid));
+                string read = WebMailEngine.ViewMail(new WebMailEngine.WebMailEngineParameterClass { Folder = "Sent" }, user, guid, CustomizedWCFLogic.ProjectSetting.BlindLink.GenerateViewMailVerifyCodeNotLogin(guid), 0, out _, out _, false, false).Result;
+                Assert.True(read.Contains("one.txt") && read.Contains("two.txt"), read);
                 Assert.Equal("1", Site.Sql("select count(*) from Inbox where MailGuid=@p0 and IsReply='true' and IsForward='false'", inbox));
             });
         }
@@ -132,24 +150,6 @@ namespace MailServer.Tests
                 form["IsDraft"] = "true";
                 Send(form, other);
                 Assert.Equal(user.UserGuid + "|Sent", Site.Sql("select UserGuid||'|'||Folder from Sent where MailGuid=@p0", draft));
-            });
-        }
-
-        [Fact]
-        public void SendEmailInterfaceNeedsSender()
-        {
-            TestSite.Run(() =>
-            {
-                UserInfoModel user = Site.AddUser("compose5");
-                Dictionary<string, string> form = Form("MailTo", "bob@mail.test", "Subject", "From client", "HTMLBody", "hi");
-                Site.Request("Ajax/ServiceFactory/SendEmailInterface.aspx", "", form);
-                Assert.Contains("必要参数缺失！", Site.Load(new MailServer.Ajax.ServiceFactory.SendEmailInterface()));
-
-                form["SenderUserGuid"] = user.UserGuid;
-                form["SenderName"] = "Client Sender";
-                Site.Request("Ajax/ServiceFactory/SendEmailInterface.aspx", "", form);
-                Assert.Contains("\"IsSuccess\":true", Site.Load(new MailServer.Ajax.ServiceFactory.SendEmailInterface()));
-                Assert.Equal("Client Sender|compose5@mail.test", Site.Sql("select MailFrom||'|'||FromAddress from Sent where UserGuid=@p0", user.UserGuid));
             });
         }
     }

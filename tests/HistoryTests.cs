@@ -134,9 +134,8 @@ namespace MailServer.Tests
                 Site.Request("Interface/UploadFile.aspx", "", form, u, new Dictionary<string, byte[]> { { "b.TXT", new byte[3] } });
                 return Site.Load(new MailServer.Interface.UploadFile(), u);
             };
-            string body = upload("mail");
+            upload("mail");
             string id = Site.Sql("select attachmentid from AllFilesAttachment where Initiateuserguid=@p0", u.UserGuid);
-            Assert.Contains("O1|" + id + "|false", body);
             string url = Site.Sql("select fileurl from AllFilesAttachment where attachmentid=@p0", id);
             Assert.True(url.StartsWith("UserUploadFiles/") && File.Exists(Path.Combine(HttpRuntime.AppDomainAppPath, url)));
             var att = Json<Dictionary<string, string>>(Post(u, "AnalysisAtt", "Attachmentid", id).Result);

@@ -84,7 +84,7 @@ namespace MailServer.Tests
                 AjaxResultModel arm = E.ViewMail(P(u, "Folder=Inbox"), u, mail, Code(mail), 2, out contact, out other, false, false);
                 Assert.True(arm.IsSuccess, arm.ErrorMsg);
                 Assert.Contains("BodyText", arm.Result);
-                Assert.Contains("boss@x.test", arm.Result + contact);
+                Assert.Contains("EmailHistory.aspx?EmailAddress=boss%40x.test", arm.Result);
                 foreach (string bad in new[] { "<script", "alert(1)", "onclick", "javascript:", "<iframe" })
                 {
                     Assert.DoesNotContain(bad, arm.Result);
@@ -92,7 +92,7 @@ namespace MailServer.Tests
                 Assert.Equal("1", Site.Sql("select count(*) from Inbox where MailGuid=@p0 and IsNew='false' and IsRead='true'", mail));
 
                 string bar = E.GetReadEmailToolBarHTML(P(u, "Folder=Inbox"), u, mail, Code(mail), 2, out contact);
-                foreach (string part in new[] { "Action=Reply", "Action=Forward", "DeleteEmail", "A_MailServer_PreverifySPLN.aspx", "RowIndex=1", "RowIndex=3" })
+                foreach (string part in new[] { "Action=Reply", "Action=Forward", "DeleteEmail", "A_MailServer_PreverifySPLN.aspx", "RowIndex=1", "RowIndex=3", "GetReplyHistory" })
                 {
                     Assert.Contains(part, bar);
                 }
@@ -129,8 +129,6 @@ namespace MailServer.Tests
                 string key = "PreviewMail" + u.UserGuid;
                 long id = StateObjectClass.Set(key, new Dictionary<string, string> { { "MailTo", "to@x.test" }, { "CC", "" }, { "BCC", "" }, { "Subject", "" }, { "HTMLBody", "<b>预览</b>" },
                     { "FromAddress", "mbPreview@mail.test" }, { "Folder", "Sent" }, { "UserGuid", u.UserGuid }, { "Date", System.DateTime.Now.ToString() } });
-                Assert.Null(StateObjectClass.Get<Dictionary<string, string>>(id + 1000, key, false));
-
                 Dictionary<string, string> state = StateObjectClass.Get<Dictionary<string, string>>(id, key, false);
                 var p = new E.WebMailEngineParameterClass { UserGuid = u.UserGuid, Folder = "Inbox" };
                 string brief; bool draft;

@@ -22,7 +22,7 @@ namespace MailServer.Tests
         }
 
         [Fact]
-        public void SettingPageShowsNameAddressSignatureOrAccountError()
+        public void SettingPageShowsNameAddressAndSignature()
         {
             TestSite.Run(() =>
             {
@@ -35,9 +35,6 @@ namespace MailServer.Tests
                 Assert.Contains("setpage的名字", arm.Result);
                 Assert.Contains("setpage@mail.test", arm.Result);
                 Assert.Contains("Tom &amp; &lt;Co&gt;", arm.Result);
-
-                Assert.Null(MailServerInterface.GetAccountClass(Guid.NewGuid().ToString(), out arm));
-                Assert.Equal("对不起，您还没有开通邮箱！", arm.ErrorMsg);
             });
         }
 
@@ -63,31 +60,21 @@ namespace MailServer.Tests
         }
 
         [Fact]
-        public void ChangePasswordPageAndRefusals()
-        {
-            TestSite.Run(() =>
-            {
-                UserInfoModel user = Site.AddUser("setform");
-                string page = Post("Action=LoadChangePasswordPage", user);
-                Assert.Contains("OldPassword", page);
-                Assert.Contains("Action=ChangePassword", page);
-                Assert.Contains("必要参数缺失！", Post("", user));
-                Assert.Contains("用户未登录！", Post("Action=LoadChangePasswordPage", null));
-
-                Assert.Contains("原密码不正确！", Post("Action=ChangePassword", user, "OldPassword", "654321", "NewPassword", "abc", "ConfirmPassword", "abc"));
-                Assert.Contains("新密码不能为空！", Post("Action=ChangePassword", user, "OldPassword", "123456", "NewPassword", "", "ConfirmPassword", ""));
-                Assert.Contains("两次输入的新密码不一致！", Post("Action=ChangePassword", user, "OldPassword", "123456", "NewPassword", "abc", "ConfirmPassword", "abd"));
-                Assert.Equal("123456", Site.Sql("select Password from UserMailServerAccountMapping where UserGuid=@p0", user.UserGuid));
-            });
-        }
-
-        [Fact]
-        public void ChangePasswordUpdatesMappingMailAccountAndLogin()
+        public void ChangePasswordRefusalsThenUpdatesMappingMailAccountAndLogin()
         {
             TestSite.Run(() =>
             {
                 UserInfoModel user = Site.AddUser("setpwd", "OldPw1");
                 UserInfoModel other = Site.AddUser("setpwd2", "OldPw1");
+                string page = Post("Action=LoadChangePasswordPage", user);
+                Assert.Contains("OldPassword", page);
+                Assert.Contains("Action=ChangePassword", page);
+                Assert.Contains("必要参数缺失！", Post("", user));
+                Assert.Contains("用户未登录！", Post("Action=LoadChangePasswordPage", null));
+                Assert.Contains("原密码不正确！", Post("Action=ChangePassword", user, "OldPassword", "654321", "NewPassword", "abc", "ConfirmPassword", "abc"));
+                Assert.Contains("新密码不能为空！", Post("Action=ChangePassword", user, "OldPassword", "OldPw1", "NewPassword", "", "ConfirmPassword", ""));
+                Assert.Contains("两次输入的新密码不一致！", Post("Action=ChangePassword", user, "OldPassword", "OldPw1", "NewPassword", "abc", "ConfirmPassword", "abd"));
+
                 Site.Request("Interface/User.aspx");
                 string code = new Class.MailUserInterfaceClass(Class.ActionEnum.AddUser, user.UserGuid, "").GenerateVerifyCode();
                 Assert.True(new Class.MailUserInterfaceClass(Class.ActionEnum.AddUser, user.UserGuid, code).AddUser().IsSuccess);

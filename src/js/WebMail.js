@@ -87,6 +87,11 @@ function LoadDialog(url, data) {
     AjaxPost(url, data, function (result) { ShowDialog(result.Result); });
 }
 
+// 在对话框中显示只读内容（加关闭按钮）
+function LoadViewDialog(url, data) {
+    AjaxPost(url, data, function (result) { ShowDialog(result.Result + '<div><a href="javascript:CloseDialog()">关闭</a></div>'); });
+}
+
 // 收集对话框中的字段并提交
 function PostDialogForm(url, extraData, callback) {
     var data = {}, d = document.getElementById('DialogDIV'), k, i, f, list;

@@ -92,14 +92,26 @@ namespace CustomizedWCFLogic.ServiceFactory
             StringBuilder html = new StringBuilder("<div id='ComposeFieldsDIV'><table width='100%'>");
             foreach (string[] row in new[] { new[] { "收件人", "MailTo" }, new[] { "抄送", "CC" }, new[] { "密送", "BCC" }, new[] { "主题", "Subject" } })
             {
-                html.Append("<tr><td width='60'>" + row[0] + "</td><td><input type='text' name='" + row[1] + "' value='" + Html(f[row[1]]) + "' style='width:95%' /></td></tr>");
+                //地址栏：输入时提示地址；收件人旁可查看地址信息和来往邮件
+                html.Append("<tr><td width='60'>" + row[0] + "</td><td><input type='text' name='" + row[1] + "' value='" + Html(f[row[1]]) + "' style='width:95%'"
+                    + (row[1] == "Subject" ? "" : " list='EmailAddressList' oninput='ComposeMail.Suggest(this)'") + " />"
+                    + (row[1] == "MailTo" ? " <a href=\"javascript:ComposeMail.View('ViewEmailAddress')\">地址信息</a> <a href=\"javascript:ComposeMail.View('ViewEmailHistory')\">来往邮件</a>" : "") + "</td></tr>");
             }
-            html.Append("<tr><td>正文</td><td><textarea name='HTMLBody' rows='20' style='width:95%'>" + Html(body) + "</textarea></td></tr></table>");
+            html.Append("<tr><td>正文</td><td><textarea name='HTMLBody' rows='20' style='width:95%'>" + Html(body) + "</textarea></td></tr></table><datalist id='EmailAddressList'></datalist>");
             foreach (string key in f.Keys.Except(new[] { "MailTo", "CC", "BCC", "Subject" }))
             {
                 html.Append("<input type='hidden' name='" + key + "' value='" + Html(f[key]) + "' />");
             }
             html.Append("</div>");
+
+            //附件：在隐藏框架中提交到 Interface/UploadFile.aspx，由 ComposeMail.Uploaded 记下附件ID
+            html.Append("<form id='ComposeUploadForm' method='post' enctype='multipart/form-data' action='Interface/UploadFile.aspx' target='ComposeUploadFrame'>附件：<input type='file' name='file' multiple='multiple' onchange='ComposeMail.Upload(this)' />");
+            foreach (string[] field in new[] { new[] { "CallBack", "ComposeMail.Uploaded" }, new[] { "FormID", "ComposeUploadForm" }, new[] { "ObjectID", "AttachmentidList" },
+                new[] { "FileSaveFolder", "Mail" }, new[] { "SubSystemCode", System.Configuration.ConfigurationManager.AppSettings["SubSystemCode"] }, new[] { "TableName", "Sent" } })
+            {
+                html.Append("<input type='hidden' name='" + field[0] + "' value='" + Html(field[1]) + "' />");
+            }
+            html.Append("</form><div id='ComposeAttachmentList'></div><iframe name='ComposeUploadFrame' style='display:none'></iframe>");
             result.Result = html.ToString();
 
             ToolBarHTML = "<div class='PageToolBar'>"
@@ -108,12 +120,18 @@ namespace CustomizedWCFLogic.ServiceFactory
                 + new RoundButton(RoundButtonTypeEnum.普通) { Text = "预览", ClickEventSetting = "javascript:ComposeMail.Preview()" }.ToHTML()
                 + new RoundButton(RoundButtonTypeEnum.返回) { Text = "返回", ClickEventSetting = "javascript:history.back()" }.ToHTML() + "</div>";
 
-            //收集表单字段、发送或存草稿、预览
+            //收集表单字段、发送或存草稿、预览、上传附件、地址提示、地址信息与来往邮件
             string guid = HttpUtility.JavaScriptStringEncode(UserInfo.UserGuid);
             result.Script = "var ComposeMail={Fields:function(){var r={},l=document.getElementById('ComposeFieldsDIV').querySelectorAll('[name]'),i;for(i=0;i<l.length;i++){r[l[i].name]=l[i].value;}return r;},"
                 + "Send:function(d){var r=ComposeMail.Fields();r.Action='SendEmail';r.IsDraft=d?'true':'false';AjaxPost('Ajax/ServiceFactory/" + (IsClientMode ? "SendEmailInterface" : "WebMailEngine") + ".aspx',r,function(m){"
                 + (IsClientMode ? "if(d){document.getElementsByName('DraftMailGuid')[0].value=m.Result;}alert(d?'草稿已保存！':'邮件已发送！');" : "location.href=SiteRoot+'WebMail.aspx?Folder='+(d?'Draft':'Sent');") + "});},"
-                + "Preview:function(){AjaxPost('Ajax/ServiceFactory/SavePreviewObject.aspx?UniqueKey=PreviewMail" + guid + "',ComposeMail.Fields(),function(m){window.open(SiteRoot+'PreviewMail.aspx?UserGuid=" + guid + "&StateObjectID='+m.Result);});}};";
+                + "Preview:function(){AjaxPost('Ajax/ServiceFactory/SavePreviewObject.aspx?UniqueKey=PreviewMail" + guid + "',ComposeMail.Fields(),function(m){window.open(SiteRoot+'PreviewMail.aspx?UserGuid=" + guid + "&StateObjectID='+m.Result);});},"
+                + "Upload:function(i){ComposeMail.Names=[].map.call(i.files,function(x){return x.name;});i.form.submit();},"
+                + "Uploaded:function(id,m){var h=document.getElementsByName('AttachmentidList')[0],l=m.Result?m.Result.split(','):[],i,d;for(i=0;i<l.length;i++){h.value+=(h.value?',':'')+l[i].split('|')[1];"
+                + "d=document.createElement('div');d.textContent=ComposeMail.Names[i];document.getElementById('ComposeAttachmentList').appendChild(d);}if(!m.IsSuccess){alert(m.ErrorMsg||'上传附件失败！');}document.getElementById(id).reset();},"
+                + "Suggest:function(t){var p=/^(.*[,;]\\s*)?/.exec(t.value)[0],k=t.value.substr(p.length).trim();if(k){PostRaw('Ajax/ServiceFactory/GetSuggestionEmailAddress.aspx?term='+encodeURIComponent(k),{},function(l){"
+                + "var d=document.getElementById('EmailAddressList'),i,o;d.innerHTML='';for(i=0;l&&i<l.length;i++){o=document.createElement('option');o.value=p+l[i];d.appendChild(o);}});}},"
+                + "View:function(a){var v=document.getElementsByName('MailTo')[0].value.split(/[,;]/)[0],m=/<([^<>]*)>/.exec(v);LoadViewDialog('Ajax/ServiceFactory/WebMailEngine.aspx',{Action:a,EmailAddress:(m?m[1]:v).trim()});}};";
             return result;
         }
 

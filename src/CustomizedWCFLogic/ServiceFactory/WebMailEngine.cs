@@ -448,6 +448,7 @@ namespace CustomizedWCFLogic.ServiceFactory
             sb.Append(Btn(ButtonType.转发, "转发", related.Replace("{0}", "Forward")));
             sb.Append(Btn(ButtonType.删除, "删除", Post("Action:'DeleteEmail',Folder:" + Js(WebMailEngineParameter.Folder) + ",MailGuidList:" + Js(MailGuid),
                 "location.href=" + Js("WebMail.aspx?" + ListQuery(WebMailEngineParameter)) + ";")));
+            sb.Append(Btn(ButtonType.普通, "历史回复", "javascript:LoadViewDialog('" + AjaxURL + "',{Action:'GetReplyHistory',MailGuid:" + Js(MailGuid) + "})"));
             sb.Append(Btn(ButtonType.打印, "打印", "javascript:window.open(" + Js("A_MailServer_PreverifySPLN.aspx?MessageType=" + table + "&MailGuid=" + Url(MailGuid)
                 + "&VerifyCode=" + ProjectSetting.BlindLink.GenerateViewMailVerifyCodeNotLogin(MailGuid)) + ")"));
             if (!Check.IsNull(previous))
@@ -477,7 +478,7 @@ namespace CustomizedWCFLogic.ServiceFactory
             BriefHTML = "<span class='MailBrief'>" + Html(subject) + " - " + Html(from) + "</span>";
 
             StringBuilder sb = new StringBuilder("<div class='ReadMailDIV'><div class='MailHeaderDIV'><h2 class='MailSubject'>" + Html(subject) + "</h2><table class='MailHeaderTable'>");
-            sb.Append("<tr><th>发件人：</th><td>" + Html(from) + "</td></tr><tr><th>收件人：</th><td>" + Html(v("MailTo")) + "</td></tr>");
+            sb.Append("<tr><th>发件人：</th><td>" + (Check.IsNull(v("MailFrom")) ? "" : Html(v("MailFrom")) + " ") + ContactLink(v("FromAddress")) + "</td></tr><tr><th>收件人：</th><td>" + Html(v("MailTo")) + "</td></tr>");
             if (!Check.IsNull(v("CC")))
             {
                 sb.Append("<tr><th>抄送：</th><td>" + Html(v("CC")) + "</td></tr>");
