@@ -14,7 +14,8 @@ fi
 [ -f "$site/App_Data/ApplicationSetting.db" ] || sqlite3 "$site/App_Data/ApplicationSetting.db" < "$site/App_Data/ApplicationSetting.sql"
 [ -f "$site/App_Data/CRM.db" ] || sqlite3 "$site/App_Data/CRM.db" < "$here/stubs/CRM.sql"
 
-export MONO_IOMAP=all
+# 不监视文件：Mono 在 web.config 变动时重载应用程序域，正在处理的请求（如授权更新服务）得不到回答，重载后调用 WCF 服务还会使进程崩溃
+export MONO_IOMAP=all MONO_MANAGED_WATCHER=disabled
 fastcgi-mono-server4 "/applications=/:$site/,/LicenseWebService:$here/stubs/LicenseServer/" /socket=tcp:127.0.0.1:9000 > "$run/fastcgi.log" 2>&1 &
 fastcgi=$!
 sed "s#@SITE@#$site#g; s#@RUN@#$run#g" "$here/nginx.conf" > "$run/nginx.conf"

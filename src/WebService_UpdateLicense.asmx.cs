@@ -25,7 +25,7 @@ namespace MailServer
                     return false;
                 }
 
-                string WebConfigPath = System.Web.Hosting.HostingEnvironment.MapPath("~/web.config");
+                string WebConfigPath = System.IO.Path.Combine(System.Web.HttpRuntime.AppDomainAppPath, "web.config");
 
 
                 #region 更新到Web.config文件

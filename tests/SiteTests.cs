@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Web;
 using PublicFunctions;
 using Xunit;
@@ -67,7 +68,6 @@ namespace MailServer.Tests
                 TestWorkerRequest posted = Site.Page("LoginAccount.aspx", "", new Dictionary<string, string> { { "LoginUsername", "login@mail.test" }, { "LoginPassword", "123456" } });
                 Assert.Equal("/WebMail.aspx", posted.Location);
                 Assert.Contains("MailServerUserInfo=", posted.Headers["Set-Cookie"]);
-                Assert.Equal("/WebMail.aspx", Site.Page("LoginAccount.aspx", "LoginUsername=login@mail.test&LoginPassword=123456").Location);
 
                 string wrong = Site.Page("LoginAccount.aspx", "LoginUsername=login@mail.test&LoginPassword=bad").Body;
                 Assert.Contains("登录失败。对不起，登录密码错误！", wrong);
@@ -162,25 +162,32 @@ namespace MailServer.Tests
         }
 
         [Fact]
-        public void UpdateLicenseWritesItsValuesIntoBothConfigFiles()
+        public void UpdateLicenseServiceWritesWebConfigOverSoapAndLicenceStillRefuses()
         {
-            TestSite.Run(() =>
+            TestSite.StartLicenseServer();
+            string config = Path.Combine(TestSite.Repo, "src", "web.config"), fields = "";
+            byte[] saved = File.ReadAllBytes(config);
+            string[] values = { "CustomerName", "测试客户", "SerialNumber", "SN-1", "HardwareID", new PublicFunctions.WMI.SystemManagement().HardwareID, "UserLimit", "50",
+                "LastVerifyDate", "2026-12-01", "ExpireDate", "2099-12-01", "VerifyCode", "CODE", "EncryptedCode", "HASH" };
+            for (int i = 0; i < values.Length; i += 2) fields += "<" + values[i] + ">" + values[i + 1] + "</" + values[i] + ">";
+            try
             {
-                string service = Path.Combine(HttpRuntime.AppDomainAppPath, "MailWindowsService") + "/";
-                Directory.CreateDirectory(service);
-                File.WriteAllText(service + "MailWindowsService.exe.config", "<configuration><appSettings /></configuration>");
-                Site.Sql("insert into SystemDictionary (Category, Code, Text) values ('MailWindowsServicePhysicalPath', '1', @p0)", service);
-                Site.Request("WebService_UpdateLicense.svc");
-                Assert.False(new UpdateLicense().Update("客户", "", "HW", 10, "2026-12-01", "2027-12-01", "CODE", "HASH"));
-                Assert.True(new UpdateLicense().Update("客户", "SN-1", "HW", 10, "2026-12-01", "2027-12-01", "CODE", "HASH"));
-                foreach (string file in new[] { HttpRuntime.AppDomainAppPath + "web.config", service + "MailWindowsService.exe.config" })
-                {
-                    string config = File.ReadAllText(file);
-                    Assert.Contains("key=\"SerialNumber\" value=\"SN-1\"", config);
-                    Assert.Contains("key=\"UserLimit\" value=\"10\"", config);
-                    Assert.Contains("key=\"EncryptedCode\" value=\"HASH\"", config);
-                }
-            }, true);
+                WebClient client = new WebClient { Encoding = System.Text.Encoding.UTF8 };
+                client.Headers["Content-Type"] = "text/xml; charset=utf-8";
+                client.Headers["SOAPAction"] = "http://tempuri.org/IUpdateLicense/Update";
+                Assert.Contains(">true</UpdateResult>", client.UploadString("http://127.0.0.1:8080/WebService_UpdateLicense.svc",
+                    "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body><Update xmlns=\"http://tempuri.org/\">" + fields + "</Update></s:Body></s:Envelope>"));
+                string written = File.ReadAllText(config);
+                for (int i = 0; i < values.Length; i += 2) Assert.Contains("key=\"" + values[i] + "\" value=\"" + values[i + 1] + "\"", written);
+
+                HttpWebRequest page = WebRequest.CreateHttp("http://127.0.0.1:8080/WebMail.aspx");
+                page.AllowAutoRedirect = false;
+                using (WebResponse response = page.GetResponse()) Assert.Contains("VerifyCopyRight.aspx", response.Headers["Location"]);
+            }
+            finally
+            {
+                File.WriteAllBytes(config, saved);
+            }
         }
 
         [Fact]

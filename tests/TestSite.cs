@@ -20,7 +20,7 @@ namespace MailServer.Tests
     public static class TestSite
     {
         private static readonly SiteHost Host;
-        private static readonly string Repo;
+        public static readonly string Repo;
         private static System.Diagnostics.Process licenseServer;
 
         static TestSite()
@@ -98,10 +98,10 @@ namespace MailServer.Tests
             }
         }
 
-        /// <summary>在站点的应用程序域中运行测试（test 不能捕获外部变量）；isolated 时用一个新的站点副本（测试会改写 web.config 时）</summary>
-        public static void Run(Action test, bool isolated = false)
+        /// <summary>在站点的应用程序域中运行测试（test 不能捕获外部变量）</summary>
+        public static void Run(Action test)
         {
-            string error = (isolated ? CreateHost() : Host).Invoke(test);
+            string error = Host.Invoke(test);
             if (error != null)
             {
                 throw new Xunit.Sdk.XunitException(error);
@@ -214,11 +214,9 @@ namespace MailServer.Tests
         }
 
         /// <summary>设置当前请求（HttpContext.Current），供直接调用页面所调用的代码</summary>
-        public static HttpContext Request(string page, string query = "", Dictionary<string, string> form = null, UserInfoModel user = null, Dictionary<string, byte[]> files = null, string remoteAddress = "127.0.0.1")
+        public static void Request(string page, string query = "", Dictionary<string, string> form = null, UserInfoModel user = null, Dictionary<string, byte[]> files = null, string remoteAddress = "127.0.0.1")
         {
-            HttpContext context = new HttpContext(new TestWorkerRequest(page, query, form, files, user, remoteAddress));
-            HttpContext.Current = context;
-            return context;
+            HttpContext.Current = new HttpContext(new TestWorkerRequest(page, query, form, files, user, remoteAddress));
         }
 
         /// <summary>
@@ -257,9 +255,9 @@ namespace MailServer.Tests
         }
 
         /// <summary>经 ASP.NET 管道请求页面，返回响应</summary>
-        public static TestWorkerRequest Page(string page, string query = "", Dictionary<string, string> form = null, UserInfoModel user = null, Dictionary<string, byte[]> files = null, string remoteAddress = "127.0.0.1")
+        public static TestWorkerRequest Page(string page, string query = "", Dictionary<string, string> form = null, UserInfoModel user = null)
         {
-            TestWorkerRequest wr = new TestWorkerRequest(page, query, form, files, user, remoteAddress);
+            TestWorkerRequest wr = new TestWorkerRequest(page, query, form, null, user, "127.0.0.1");
             HttpRuntime.ProcessRequest(wr);
             Assert.True(wr.Done.WaitOne(120000), "请求超时：" + page);
             return wr;

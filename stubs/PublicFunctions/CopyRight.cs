@@ -1,4 +1,5 @@
-// 替身：版权授权校验（原为厂商共享库 PublicFunctions 的 CopyRight.Verification）；校验照常生效，本文件不生成任何授权码，也不设任何绕过
+// 替身：版权授权校验（原为厂商共享库 PublicFunctions 的 CopyRight.Verification）；校验照常生效，本文件不生成任何授权码，也不设任何绕过。
+// 厂商的校验码算法在这里无法核对，所以替身不接受任何校验码：检查缺项、硬件标识和到期日期之后，比较校验码处一律拒绝。
 using System;
 using System.Configuration;
 using System.IO;
@@ -82,7 +83,7 @@ namespace PublicFunctions.CopyRight
         #region 校验
 
         /// <summary>
-        /// 授权是否有效：六项齐全、硬件标识为本机、未过期、校验码相符
+        /// 授权是否有效：六项齐全、硬件标识为本机、未过期；校验码无法核对，所以总是无效
         /// </summary>
         public static bool IsValidAuthorization()
         {
@@ -105,9 +106,8 @@ namespace PublicFunctions.CopyRight
                 return false;
             }
 
-            string expected = MD5.MD5Data(PublicSetting.MD5String + current.CustomerName + current.SerialNumber + current.HardwareID
-                + current.LastVerifyDate + current.ExpireDate);
-            return string.Equals(current.VerifyCode, expected, StringComparison.OrdinalIgnoreCase);
+            //校验码：厂商的算法在此无法核对，替身不接受任何校验码
+            return false;
         }
 
         /// <summary>
