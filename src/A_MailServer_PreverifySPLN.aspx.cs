@@ -77,6 +77,7 @@ namespace MailServer
                     else
                     {
                         arm.ErrorMsg = "对不起，邮件记录不存在！";
+                        MainContentDIV.InnerHtml = "<div class='Padding10'><div class='AlertMsgDIVNew'>" + arm.ErrorMsg + "</div></div>";
                     }
                 }
 
@@ -85,7 +86,7 @@ namespace MailServer
                     AllJSFunctionLiteral.Text = "<script type=\"text/javascript\">" + arm.Script + "</script>";
                 }
 
-                AllJSFunctionLiteral.Text = "<script type=\"text/javascript\">DomReady(function(){" + (arm.IsSuccess ? "window.print();" : "") + "});</script>";
+                AllJSFunctionLiteral.Text += "<script type=\"text/javascript\">DomReady(function(){" + (arm.IsSuccess ? "window.print();" : "") + "});</script>";
             }
         }
 

@@ -198,7 +198,7 @@ namespace MailServer
                             else
                             {
                                 //验证密码
-                                if (_usermailserveraccountmapping.Password.ToLower() != LoginPassword.ToLower())
+                                if (_usermailserveraccountmapping.Password != LoginPassword)
                                 {
                                     _userinfo.IsLoggin = false;
                                     _userinfo.ActionResultMsg = "对不起，登录密码错误！";

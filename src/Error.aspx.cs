@@ -23,7 +23,7 @@ namespace MailServer
         protected void Page_Load(object sender, EventArgs e)
         {
             string tmpMsg = Request.QueryString["msg"];
-            MainContentDIV.InnerHtml = Check.IsNull(tmpMsg) ? "系统遇到了异常，请重试！" : tmpMsg;
+            MainContentDIV.InnerHtml = Check.IsNull(tmpMsg) ? "系统遇到了异常，请重试！" : HttpUtility.HtmlEncode(tmpMsg);
             ToolBarDIV.InnerHtml = new RoundButton(RoundButtonTypeEnum.返回) { Text = "返回首页", ClickEventSetting = PublicFunctions.PublicFunctions.GetWebSiteBasePath() + "WebMail.aspx" }.ToHTML();
         }
 

@@ -43,7 +43,7 @@ namespace MailServer
                 }
 
                 //登录
-                if (action == "Login" && !Check.IsNull(loginName) || !Check.IsNull(Password))
+                if (action == "Login" && !Check.IsNull(loginName) && !Check.IsNull(Password))
                 {
                     AjaxResultModel tmpAjaxResult = CheckUserClass.SubmitLoginAccount(WebContentMasterPageParameter.SubSystemCode, loginName, Password);
                     if (tmpAjaxResult.IsSuccess)

@@ -51,6 +51,15 @@ namespace MailServer
                     MainContentDIV.InnerHtml = "<div class='Padding10'><div class='AlertMsgDIVNew'>必要参数缺失！</div></div>";
                     return;
                 }
+
+                //只有本人登录后，或客户端模式带上有效的时间戳与验证码，才能预览
+                UserInfoModel tmpUserInfo = new CheckUserClass().UserInfo;
+                AjaxResultModel tmpVerifyResult;
+                if ((!tmpUserInfo.IsLoggin || tmpUserInfo.UserGuid != UserGuid) && !SystemSettingClass.IsValidRequest(Request.QueryString["TimeStamp"], Request.QueryString["VerifyCode"], out tmpVerifyResult))
+                {
+                    MainContentDIV.InnerHtml = "<div class='Padding10'><div class='AlertMsgDIVNew'>" + tmpVerifyResult.ErrorMsg + "</div></div>";
+                    return;
+                }
                 
                 string tmpCacheKeyName = "PreviewMail"+UserGuid;
                 Dictionary<string, string> StateObject = StateObjectClass.Get<Dictionary<string, string>>(ConvertData.ConvertLong(StateObjectID), tmpCacheKeyName,false);

@@ -32,7 +32,7 @@ namespace MailServer
                 string MailGuid = PublicFunctions.PublicFunctions.GetClientData("MailGuid", FormActionEnum.Get, true);
                 string VerifyCode = PublicFunctions.PublicFunctions.GetClientData("VerifyCode", FormActionEnum.Get, true);
 
-                if (Check.IsNull(MailGuid) || Check.IsNull(MailGuid) || MailID < 0)
+                if (Check.IsNull(MailGuid) || Check.IsNull(VerifyCode) || MailID < 0)
                 {
                     MainContentLiteral.Text = "<div class='AlertMsgDIVNew'>必要参数缺失！</div>";
                 }

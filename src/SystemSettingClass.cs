@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 using PublicFunctions;
 using PublicWCFLogic;
@@ -29,6 +30,14 @@ namespace MailServer
                 AjaxResultObject.ErrorMsg = "无效的验证码，您无权访问此服务！";
             }
             return _isvalid;
+        }
+
+        /// <summary>
+        /// 是否为服务器端会编译或执行的文件类型（这类文件不允许上传）
+        /// </summary>
+        public static bool IsServerExecutableFile(string Suffix)
+        {
+            return new[] { "aspx", "asmx", "ashx", "asax", "ascx", "master", "svc", "cshtml", "vbhtml", "config" }.Contains(Suffix.TrimStart('.').ToLower());
         }
     }
 }

@@ -85,13 +85,18 @@ namespace MailServer.Tests
                 }
 
                 Dictionary<string, string> form = Form("MailTo", "bob@mail.test", "Subject", "From client", "HTMLBody", "hi");
-                Site.Request("Ajax/ServiceFactory/SendEmailInterface.aspx", "", form);
-                Assert.Contains("必要参数缺失！", Site.Load(new MailServer.Ajax.ServiceFactory.SendEmailInterface()));
-
+                System.Func<string> send = () =>
+                {
+                    Site.Request("Ajax/ServiceFactory/SendEmailInterface.aspx", "", form);
+                    return Site.Load(new MailServer.Ajax.ServiceFactory.SendEmailInterface());
+                };
+                Assert.Contains("必要参数缺失！", send());
                 form["SenderUserGuid"] = user.UserGuid;
                 form["SenderName"] = "Client Sender";
-                Site.Request("Ajax/ServiceFactory/SendEmailInterface.aspx", "", form);
-                Assert.Contains("\"IsSuccess\":true", Site.Load(new MailServer.Ajax.ServiceFactory.SendEmailInterface()));
+                Assert.Contains("无效的验证码", send());
+                form["TimeStamp"] = "123";
+                form["VerifyCode"] = code;
+                Assert.Contains("\"IsSuccess\":true", send());
                 Assert.Equal("Client Sender|compose2@mail.test", Site.Sql("select MailFrom||'|'||FromAddress from Sent where UserGuid=@p0", user.UserGuid));
             });
         }

@@ -99,11 +99,16 @@ namespace MailServer.Tests
         {
             var u = Site.AddUser("h7");
             string dir = Directory.CreateDirectory(Path.Combine(HttpRuntime.AppDomainAppPath, "SystemFrameWorkV3", "UploadFiles")).FullName;
-            Site.Request("Ajax/ServiceFactory/WebMailEngine.aspx", "", new Dictionary<string, string> { { "Action", "UPLOADATTC" }, { "WebsiteBaseURL", "http://h/F" } }, u,
-                new Dictionary<string, byte[]> { { "up.txt", new byte[] { 1, 2, 3 } } });
-            var f = Json<List<Dictionary<string, string>>>(Json<AjaxResultModel>(Site.Load(new MailServer.Ajax.ServiceFactory.WebMailEngine(), u)).Result).Single();
+            Func<string, string> upload = name =>
+            {
+                Site.Request("Ajax/ServiceFactory/WebMailEngine.aspx", "", new Dictionary<string, string> { { "Action", "UPLOADATTC" }, { "WebsiteBaseURL", "http://h/F" } }, u,
+                    new Dictionary<string, byte[]> { { name, new byte[] { 1, 2, 3 } } });
+                return Site.Load(new MailServer.Ajax.ServiceFactory.WebMailEngine(), u);
+            };
+            var f = Json<List<Dictionary<string, string>>>(Json<AjaxResultModel>(upload("up.txt")).Result).Single();
             Assert.Equal(new[] { "up.txt", "3", "http://h/F/" + f["RelativeUrl"] }, new[] { f["Name"], f["Size"], f["Url"] });
             Assert.Equal(3, File.ReadAllBytes(Path.Combine(dir, Path.GetFileName(f["RelativeUrl"]))).Length);
+            Assert.Contains("不允许上传此类型的文件！", upload("up.aspx"));
         });
 
         [Fact]
@@ -128,21 +133,23 @@ namespace MailServer.Tests
         public void UploadFileInterfaceSavesRecordsAndAnalysisAttReadsIt() => TestSite.Run(() =>
         {
             var u = Site.AddUser("h10");
-            Func<string, string> upload = folder =>
+            Func<string, string, string> upload = (folder, name) =>
             {
-                var form = new Dictionary<string, string> { { "CallBack", "Done" }, { "FormID", "F" }, { "ObjectID", "O1" }, { "FileSaveFolder", folder }, { "SubSystemCode", "Mail" }, { "TableName", "Sent" } };
-                Site.Request("Interface/UploadFile.aspx", "", form, u, new Dictionary<string, byte[]> { { "b.TXT", new byte[3] } });
+                var form = new Dictionary<string, string> { { "CallBack", "Done" }, { "FormID", "F'" }, { "ObjectID", "O1" }, { "FileSaveFolder", folder }, { "SubSystemCode", "Mail" }, { "TableName", "Sent" } };
+                Site.Request("Interface/UploadFile.aspx", "", form, u, new Dictionary<string, byte[]> { { name, new byte[3] } });
                 return Site.Load(new MailServer.Interface.UploadFile(), u);
             };
-            upload("mail");
+            Assert.StartsWith("<script>window.parent.Done('F\\u0027',", upload("mail", "b.TXT"));
             string id = Site.Sql("select attachmentid from AllFilesAttachment where Initiateuserguid=@p0", u.UserGuid);
             string url = Site.Sql("select fileurl from AllFilesAttachment where attachmentid=@p0", id);
             Assert.True(url.StartsWith("UserUploadFiles/") && File.Exists(Path.Combine(HttpRuntime.AppDomainAppPath, url)));
             var att = Json<Dictionary<string, string>>(Post(u, "AnalysisAtt", "Attachmentid", id).Result);
             Assert.Equal(new[] { "b.TXT", "3", "txt", url }, new[] { att["Name"], att["Size"], att["Suffix"], att["Url"] });
             Assert.Equal("附件不存在！", Post(u, "AnalysisAtt", "Attachmentid", "999999").ErrorMsg);
-            Assert.Contains("保存附件失败", upload("../../../.."));
-            Assert.Equal("1", Site.Sql("select count(*) from AllFilesAttachment where Initiateuserguid=@p0", u.UserGuid));
+            Assert.Contains("保存附件失败", upload("../../../..", "b.TXT"));
+            Assert.Contains("保存附件失败", upload("mail", "p.aspx"));
+            upload("mail", "b.TXT");
+            Assert.Equal("2", Site.Sql("select count(distinct fileurl) from AllFilesAttachment where Initiateuserguid=@p0", u.UserGuid));
         });
     }
 }

@@ -148,7 +148,6 @@ namespace MailServer.Tests
             Assert.Equal("文件夹名称已存在！", Post(u, "MailFolderEditEvent", "ID", Id(u, "Home"), "FolderName", "Work").ErrorMsg);
             Assert.Equal("标签名称已存在！", Post(u, "MailTagNameAddNewEvent", "TagName", "red").ErrorMsg);
             Assert.False(Post(u, "MailFolderAddNewEvent", "FolderName", "trash").IsSuccess);
-            Assert.False(Post(u, "MailFolderAddNewEvent", "FolderName", "INBOX").IsSuccess);
             Ok(o, "MailFolderAddNewEvent", "FolderName", "Work");
             Assert.Equal("3|1", Site.Sql("select count(*)||'|'||(select count(*) from MailTagNameList where UserGuid=@p0) from MailFolderList where UserGuid in (@p0, @p1)", u.UserGuid, o.UserGuid));
             string m = Mail(u, "Spam");

@@ -90,6 +90,7 @@ namespace MailServer.Tests
                 Assert.Equal(second, mail["NextMailGuid"]);
 
                 Assert.Equal("无效的邮箱加载参数！", Json(ws.ViewMailInfo(T, V, user.UserGuid, second, 2, "not json"))["ErrorMsg"]);
+                Assert.Equal("对不起，邮件记录不存在！", Json(ws.ViewMailInfo(T, V, Site.AddUser("wsview2").UserGuid, second, 2, param))["ErrorMsg"]);
             });
         }
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using CustomizedWCFLogic;
 using PublicFunctions;
 using Xunit;
-using Db = PublicFunctions.DBHelper.RawDBHelper.SqlDataFactory;
 using E = CustomizedWCFLogic.ServiceFactory.WebMailEngine;
 
 namespace MailServer.Tests
@@ -14,6 +13,12 @@ namespace MailServer.Tests
         {
             Site.Request("WebMail.aspx", query, null, user);
             return new E.WebMailEngineParameterClass(user.UserGuid, PublicFunctions.PublicFunctions.GetHttpContextRequestDictonary());
+        }
+
+        private static string Page(string page, string query, UserInfoModel user)
+        {
+            Site.Request(page, query, null, user);
+            return Site.Load((System.Web.UI.Page)System.Web.Compilation.BuildManager.CreateInstanceFromVirtualPath("~/" + page, typeof(System.Web.UI.Page)), user);
         }
 
         private static string Code(string mailGuid)
@@ -108,15 +113,10 @@ namespace MailServer.Tests
                 string mail = Site.AddMail("Inbox", u, "a@x.test", "t@x.test", "PrintSubject");
                 string id = Site.Sql("update Inbox set Attachments='[1]' where MailGuid=@p0; select ID from Inbox where MailGuid=@p0", mail);
                 Site.Sql("insert into AllFilesAttachment (TableName, BusinessKey, fileurl, oldfilename) values ('Inbox', @p0, 'a.txt', 'file1.txt')", id);
-
-                var wmep = new E.WebMailEngineParameterClass { UserGuid = PublicSetting.NullGuid, Folder = "Inbox" };
-                Dictionary<string, string> dict;
-                using (Db db = new Db(PublicSetting.RawDBHelper_ApplicationSetting_ConnectionStringKey)) dict = db.GetCellRowDictionary("select * from Inbox where MailGuid='" + mail + "'", true);
-                string brief; bool draft;
-                AjaxResultModel arm = E.DisplayEmail(wmep, null, mail, Code(mail), dict, new List<string>(), out brief, out draft, true);
-                Assert.True(arm.IsSuccess);
-                Assert.Contains("PrintSubject", arm.Result);
-                Assert.Contains("file1.txt", arm.Result);
+                System.Func<string, string> print = guid => Page("A_MailServer_PreverifySPLN.aspx", "MessageType=Inbox&MailGuid=" + guid + "&VerifyCode=" + Code(guid), null);
+                string page = print(mail);
+                Assert.True(page.Contains("PrintSubject") && page.Contains("file1.txt"), page);
+                Assert.Contains("对不起，邮件记录不存在！", print(System.Guid.NewGuid().ToString()));
             });
         }
 
@@ -126,16 +126,11 @@ namespace MailServer.Tests
             TestSite.Run(() =>
             {
                 UserInfoModel u = Site.AddUser("mbPreview");
-                string key = "PreviewMail" + u.UserGuid;
-                long id = StateObjectClass.Set(key, new Dictionary<string, string> { { "MailTo", "to@x.test" }, { "CC", "" }, { "BCC", "" }, { "Subject", "" }, { "HTMLBody", "<b>预览</b>" },
-                    { "FromAddress", "mbPreview@mail.test" }, { "Folder", "Sent" }, { "UserGuid", u.UserGuid }, { "Date", System.DateTime.Now.ToString() } });
-                Dictionary<string, string> state = StateObjectClass.Get<Dictionary<string, string>>(id, key, false);
-                var p = new E.WebMailEngineParameterClass { UserGuid = u.UserGuid, Folder = "Inbox" };
-                string brief; bool draft;
-                AjaxResultModel arm = E.DisplayEmail(p, null, "", "", state, new List<string>(), out brief, out draft, true);
-                Assert.True(arm.IsSuccess);
-                Assert.Contains("<b>预览</b>", arm.Result);
-                Assert.Contains("to@x.test", arm.Result);
+                string saved = Site.Page("Ajax/ServiceFactory/SavePreviewObject.aspx", "UniqueKey=PreviewMail" + u.UserGuid, new Dictionary<string, string> { { "MailTo", "to@x.test" }, { "HTMLBody", "<b>预览</b>" } }).Body;
+                string query = "UserGuid=" + u.UserGuid + "&StateObjectID=" + System.Text.RegularExpressions.Regex.Match(saved, "\\d+").Value;
+                string page = Page("PreviewMail.aspx", query, u);
+                Assert.True(page.Contains("<b>预览</b>") && page.Contains("to@x.test") && page.Contains("mbPreview@mail.test"), page);
+                Assert.Contains("无效的验证码", Page("PreviewMail.aspx", query, null));
             });
         }
 

@@ -71,7 +71,7 @@ namespace MailServer.Tests
                 Assert.Contains("Action=ChangePassword", page);
                 Assert.Contains("必要参数缺失！", Post("", user));
                 Assert.Contains("用户未登录！", Post("Action=LoadChangePasswordPage", null));
-                Assert.Contains("原密码不正确！", Post("Action=ChangePassword", user, "OldPassword", "654321", "NewPassword", "abc", "ConfirmPassword", "abc"));
+                Assert.Contains("原密码不正确！", Post("Action=ChangePassword", user, "OldPassword", "oldpw1", "NewPassword", "abc", "ConfirmPassword", "abc"));
                 Assert.Contains("新密码不能为空！", Post("Action=ChangePassword", user, "OldPassword", "OldPw1", "NewPassword", "", "ConfirmPassword", ""));
                 Assert.Contains("两次输入的新密码不一致！", Post("Action=ChangePassword", user, "OldPassword", "OldPw1", "NewPassword", "abc", "ConfirmPassword", "abd"));
 
@@ -79,14 +79,14 @@ namespace MailServer.Tests
                 string code = new Class.MailUserInterfaceClass(Class.ActionEnum.AddUser, user.UserGuid, "").GenerateVerifyCode();
                 Assert.True(new Class.MailUserInterfaceClass(Class.ActionEnum.AddUser, user.UserGuid, code).AddUser().IsSuccess);
 
-                Assert.Contains("\"IsSuccess\":true", Post("Action=ChangePassword", user, "OldPassword", "oldpw1", "NewPassword", "NewPw2", "ConfirmPassword", "NewPw2"));
+                Assert.Contains("\"IsSuccess\":true", Post("Action=ChangePassword", user, "OldPassword", "OldPw1", "NewPassword", "NewPw2", "ConfirmPassword", "NewPw2"));
                 Assert.Equal("NewPw2", Site.Sql("select Password from UserMailServerAccountMapping where UserGuid=@p0", user.UserGuid));
                 Assert.Equal("NewPw2", Site.Sql("select Password from MailServerAccount where UserGuid=@p0", user.UserGuid));
                 Assert.Equal("OldPw1", Site.Sql("select Password from UserMailServerAccountMapping where UserGuid=@p0", other.UserGuid));
 
                 Site.Request("Ajax/User/Login.aspx");
                 Assert.True(CheckUserClass.SubmitLoginAccount("System-MailServer", "setpwd@mail.test", "NewPw2").IsSuccess);
-                Assert.Equal("对不起，登录密码错误！", CheckUserClass.SubmitLoginAccount("System-MailServer", "setpwd@mail.test", "OldPw1").ErrorMsg);
+                Assert.Equal("对不起，登录密码错误！", CheckUserClass.SubmitLoginAccount("System-MailServer", "setpwd@mail.test", "newpw2").ErrorMsg);
             });
         }
     }

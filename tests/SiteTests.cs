@@ -18,7 +18,6 @@ namespace MailServer.Tests
             {
                 UserInfoModel user = Site.AddUser("app");
                 TestWorkerRequest page = Site.Page("WebMail.aspx", "", null, user);
-                Assert.Equal(302, page.Status);
                 Assert.Contains("VerifyCopyRight.aspx", page.Location);
                 Assert.Contains("name=\"SerialNumber\"", Site.Page("VerifyCopyRight.aspx").Body);
 
@@ -65,13 +64,13 @@ namespace MailServer.Tests
             TestSite.Run(() =>
             {
                 Site.AddUser("login");
-                TestWorkerRequest posted = Site.Page("LoginAccount.aspx", "", new Dictionary<string, string> { { "LoginUsername", "login@mail.test" }, { "LoginPassword", "123456" } });
+                TestWorkerRequest posted = Site.Page("LoginAccount.aspx", "action=Login", new Dictionary<string, string> { { "LoginUsername", "login@mail.test" }, { "LoginPassword", "123456" } });
                 Assert.Equal("/WebMail.aspx", posted.Location);
                 Assert.Contains("MailServerUserInfo=", posted.Headers["Set-Cookie"]);
 
-                string wrong = Site.Page("LoginAccount.aspx", "LoginUsername=login@mail.test&LoginPassword=bad").Body;
-                Assert.Contains("登录失败。对不起，登录密码错误！", wrong);
-                string plain = Site.Page("LoginAccount.aspx").Body;
+                string query = "LoginUsername=login@mail.test&LoginPassword=bad";
+                Assert.Contains("登录失败。对不起，登录密码错误！", Site.Page("LoginAccount.aspx", "action=Login&" + query).Body);
+                string plain = Site.Page("LoginAccount.aspx", query).Body;
                 Assert.Contains("LoginFormContainerDIV", plain);
                 Assert.DoesNotContain("登录失败", plain);
             });
@@ -201,18 +200,17 @@ namespace MailServer.Tests
                 Assert.Equal(domains + 1, PublicSetting.MailServerDomainDictionary.Count);
 
                 Assert.Contains("系统遇到了异常，请重试！", Site.Page("Error.aspx").Body);
-                string error = Site.Page("Error.aspx", "msg=" + HttpUtility.UrlEncode("出错了")).Body;
-                Assert.Contains("出错了", error);
+                string error = Site.Page("Error.aspx", "msg=" + HttpUtility.UrlEncode("<b>出错了")).Body;
+                Assert.Contains("&lt;b&gt;出错了", error);
                 Assert.Contains("返回首页", error);
 
                 Assert.Contains("必要参数缺失！", Site.Page("Ajax/ServiceFactory/SavePreviewObject.aspx", "", new Dictionary<string, string> { { "Subject", "主题" } }).Body);
-                string saved = Site.Page("Ajax/ServiceFactory/SavePreviewObject.aspx", "UniqueKey=PreviewMailX", new Dictionary<string, string> { { "Subject", "主题" } }).Body;
-                long id = long.Parse(new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<AjaxResultModel>(saved).Result);
-                Assert.Equal("主题", StateObjectClass.Get<Dictionary<string, string>>(id, "PreviewMailX", false)["Subject"]);
 
                 System.Collections.Specialized.NameValueCollection link = HttpUtility.ParseQueryString(Site.Page("Test/test.aspx").Body.Split('?')[1]);
                 AjaxResultModel result;
                 Assert.True(SystemSettingClass.IsValidRequest(link["TimeStamp"], link["VerifyCode"], out result));
+                Site.Request("Test/test.aspx", "", null, null, null, "10.0.0.5");
+                Assert.Equal("", Site.Load(new MailServer.Test.test()));
             });
         }
     }

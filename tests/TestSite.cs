@@ -171,14 +171,14 @@ namespace MailServer.Tests
         }
 
         /// <summary>建立邮件域名与有效的用户邮箱映射，返回已登录的用户身份</summary>
-        public static UserInfoModel AddUser(string accountName, string password = "123456", string domain = "mail.test")
+        public static UserInfoModel AddUser(string accountName, string password = "123456")
         {
-            if (Sql("select ID from MailServerDomain where DomainName=@p0", domain) == null)
+            if (Sql("select ID from MailServerDomain where DomainName='mail.test'") == null)
             {
-                Sql("insert into MailServerDomain (DomainName) values (@p0)", domain);
+                Sql("insert into MailServerDomain (DomainName) values ('mail.test')");
                 PublicFunctions.ApplicationCache.ClearApplicationCache();
             }
-            string domainId = Sql("select ID from MailServerDomain where DomainName=@p0", domain);
+            string domainId = Sql("select ID from MailServerDomain where DomainName='mail.test'");
             string userGuid = Guid.NewGuid().ToString();
             Sql("insert into UserMailServerAccountMapping (UserGuid, Name, MailServerAccountName, Password, MailServerDomainID, MailServerAccountID, IsValid) values (@p0, @p1, @p2, @p3, @p4, 0, 'true')",
                 userGuid, accountName + "的名字", accountName, password, Convert.ToInt32(domainId));
@@ -197,11 +197,11 @@ namespace MailServer.Tests
         }
 
         /// <summary>以邮件服务器写入的方式放入一封邮件（table 为 Inbox 或 Sent），返回 MailGuid</summary>
-        public static string AddMail(string table, UserInfoModel user, string from, string to, string subject, string folder = null, string body = "<p>正文</p>", string date = null, bool isNew = true)
+        public static string AddMail(string table, UserInfoModel user, string from, string to, string subject, string folder = null, string body = "<p>正文</p>", string date = null)
         {
             string mailGuid = Guid.NewGuid().ToString();
-            Sql("insert into " + table + " (MailGuid, UserGuid, MailServerMessageID, Folder, MailFrom, FromAddress, MailTo, CC, Subject, HTMLBody, Body, Size, Date, IsNew, IsRead, IsValid, IsApproved) values (@p0, @p1, abs(random() % 100000), @p2, @p3, @p3, @p4, '', @p5, @p6, @p6, 100, @p7, @p8, @p9, 'true', 'true')",
-                mailGuid, user.UserGuid, folder ?? table, from, to, subject, body, date ?? DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), isNew ? "true" : "false", isNew ? "false" : "true");
+            Sql("insert into " + table + " (MailGuid, UserGuid, MailServerMessageID, Folder, MailFrom, FromAddress, MailTo, CC, Subject, HTMLBody, Body, Size, Date, IsNew, IsRead, IsValid, IsApproved) values (@p0, @p1, abs(random() % 100000), @p2, @p3, @p3, @p4, '', @p5, @p6, @p6, 100, @p7, 'true', 'false', 'true', 'true')",
+                mailGuid, user.UserGuid, folder ?? table, from, to, subject, body, date ?? DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             return mailGuid;
         }
 
@@ -221,7 +221,7 @@ namespace MailServer.Tests
 
         /// <summary>
         /// 在授权检查之后运行页面自身的 Page_Load（当前请求由 Request 设置），返回页面写出的内容；
-        /// 由标记编译的页面（BuildManager.CreateInstanceFromVirtualPath）先建立控件和母版
+        /// 由标记编译的页面（BuildManager.CreateInstanceFromVirtualPath）先建立控件和母版，最后写出页面主内容
         /// </summary>
         public static string Load(System.Web.UI.Page page, UserInfoModel user = null)
         {
@@ -232,7 +232,8 @@ namespace MailServer.Tests
                 object value = field.FieldType == typeof(HttpContext) ? context : field.FieldType == typeof(HttpResponse) ? context.Response : field.FieldType == typeof(HttpRequest) ? (object)context.Request : null;
                 if (value != null) field.SetValue(page, value);
             }
-            if (page.GetType().Assembly != typeof(App).Assembly)
+            bool markup = page.GetType().Assembly != typeof(App).Assembly;
+            if (markup)
             {
                 page.GetType().GetMethod("FrameworkInitialize", flags).Invoke(page, null);
                 typeof(System.Web.UI.Page).GetMethod("ApplyMasterPage", flags).Invoke(page, null);
@@ -250,6 +251,7 @@ namespace MailServer.Tests
             {
                 Thread.ResetAbort();
             }
+            if (markup) page.Master.FindControl("PageMainContentPlaceHolder").RenderControl(new System.Web.UI.HtmlTextWriter(context.Response.Output));
             context.Response.Flush();
             return ((TestWorkerRequest)((IServiceProvider)context).GetService(typeof(HttpWorkerRequest))).Body;
         }
@@ -276,7 +278,6 @@ namespace MailServer.Tests
 
         public readonly ManualResetEvent Done = new ManualResetEvent(false);
         public readonly Dictionary<string, string> Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        public int Status = 200;
 
         public TestWorkerRequest(string page, string query, Dictionary<string, string> form, Dictionary<string, byte[]> files, UserInfoModel user, string remoteAddress)
             : base(page, query ?? "", new StringWriter())
@@ -339,8 +340,6 @@ namespace MailServer.Tests
         public override byte[] GetPreloadedEntityBody() { return body; }
 
         public override bool IsEntireEntityBodyIsPreloaded() { return true; }
-
-        public override void SendStatus(int statusCode, string statusDescription) { Status = statusCode; }
 
         public override void SendKnownResponseHeader(int index, string value) { Headers[GetKnownResponseHeaderName(index)] = value; }
 

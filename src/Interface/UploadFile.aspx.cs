@@ -50,7 +50,7 @@ namespace MailServer.Interface
                 string fileNameStr = "";
                 fileNameStr = arrayStrFile.Last();
                 string date = DateTime.Now.ToString("yyyyMMdd");
-                string strFileNewName = RemoveAllSymbol(fileNameStr.Split('.').First()) + "-" + date + fileSuffix;
+                string strFileNewName = RemoveAllSymbol(fileNameStr.Split('.').First()) + "-" + date + "-" + Guid.NewGuid().ToString("N") + fileSuffix;
                 if (file.FileName != null)
                 {
                     string saveFolder =
@@ -61,7 +61,7 @@ namespace MailServer.Interface
                     string saveFolderPath = PublicFunctions.PublicSetting.SystemFrameWorkPhysicalPath + "/" + saveFolder;
                     string uploadRootFullPath = System.IO.Path.GetFullPath(PublicFunctions.PublicSetting.SystemFrameWorkPhysicalPath + "/UserUploadFiles/");
                     string saveFileFullPath = System.IO.Path.GetFullPath(saveFolderPath + strFileNewName);
-                    if (!saveFileFullPath.StartsWith(uploadRootFullPath, StringComparison.OrdinalIgnoreCase))
+                    if (!saveFileFullPath.StartsWith(uploadRootFullPath, StringComparison.OrdinalIgnoreCase) || SystemSettingClass.IsServerExecutableFile(fileSuffix))
                     {
                         customerReturnInfo.IsSuccess = false;
                         customerReturnInfo.ErrorMsg = "保存附件失败";
@@ -90,7 +90,7 @@ namespace MailServer.Interface
                     };
                     if (PublicFunctions.AllFilesAttachment.AllFilesAttachmentClass.Save(allFilesAttachment))
                     {
-                        customerReturnInfo.IsSuccess = true;
+                        customerReturnInfo.IsSuccess = Check.IsNull(customerReturnInfo.ErrorMsg);
                         attachmentidList.Add(objectID + "|" + allFilesAttachment.attachmentid + "|" + needJudgeViewPermission.ToString().ToLower());
                     }
                     else
@@ -106,7 +106,11 @@ namespace MailServer.Interface
                 }
             }
             customerReturnInfo.Result = string.Join(",", attachmentidList);
-            Response.Write("<script>window.parent." + callBack + "('" + formID + "'," + customerReturnInfo.ToString() + ")" + "</script>");
+            //回调函数名只能是（可带点号的）标识符，表单ID按脚本字符串编码
+            if (Regex.IsMatch(callBack ?? "", @"^[A-Za-z_$][\w$]*(\.[A-Za-z_$][\w$]*)*$"))
+            {
+                Response.Write("<script>window.parent." + callBack + "('" + HttpUtility.JavaScriptStringEncode(formID) + "'," + customerReturnInfo.ToString() + ")" + "</script>");
+            }
 
         }
         /// <summary>

@@ -21,7 +21,11 @@ namespace MailServer.Test
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-
+            //测试链接只给本机的请求
+            if (!Request.IsLocal)
+            {
+                return;
+            }
             string SenderUserGuid = "2971ABC5-AC17-455C-AC33-C91066707F9C";
             string SenderName = "李明";
             string TimeStamp = DateTime.Now.Ticks.ToString();

@@ -263,7 +263,8 @@ namespace MailServer.WebService
                     MessageTypeEnum CurrentFolder = WebMailEngineParameter.MessageType;
                     using (DBHelper.SqlDataFactory conn = new DBHelper.SqlDataFactory(PublicSetting.RawDBHelper_ApplicationSetting_ConnectionStringKey))
                     {
-                        Dictionary<string, string> MailModel = conn.GetCellRowDictionary("select * from " + CurrentFolder + " where MailGuid='" + EscapeSqlValue(MailGuid) + "'");
+                        Dictionary<string, string> MailModel = conn.GetCellRowDictionary("select * from " + CurrentFolder + " where MailGuid='" + EscapeSqlValue(MailGuid) + "' and UserGuid=@UserGuid",
+                            new Dictionary<string, object> { { "@UserGuid", UserGuid } });
 
                         if (MailModel.Count > 0)
                         {

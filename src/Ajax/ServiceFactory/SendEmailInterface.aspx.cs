@@ -31,7 +31,7 @@ namespace MailServer.Ajax.ServiceFactory
             {
                 resultModel.ErrorMsg = "必要参数缺失！";
             }
-            else
+            else if (SystemSettingClass.IsValidRequest(timeTamp, verifyCode, out resultModel))  //时间戳与验证码
             {
                 //Important : 這裡的UserInfo不是真實使用者，只準備了Guid跟名稱
                 UserInfoModel UserInfo = new UserInfoModel()

@@ -477,6 +477,7 @@ namespace MailServer.Ajax.ServiceFactory
                                     string[] trueFileName = file.FileName.Split('*');
                                     string FileName = trueFileName[0].ToString();//获取真实文件名 
                                     string NameHZ = FileName.Substring(FileName.LastIndexOf(".") + 1).ToLower();//扩展名      
+                                    if (SystemSettingClass.IsServerExecutableFile(NameHZ)) { throw new Exception("不允许上传此类型的文件！"); }
                                     int Size = file.ContentLength;//文件大小
                                     string FileAddName = DateTime.Now.ToString("yyyyMMddHHmmssffff") + FileName.Split('.')[0];
                                     string filepath = string.Empty;
@@ -510,6 +511,7 @@ namespace MailServer.Ajax.ServiceFactory
                             catch (Exception ex)
                             {
                                 写入日志(ex.Message);
+                                throw;
                             }
                             AjaxResultObject.IsSuccess = true;
                             AjaxResultObject.Result = JsonConvert.SerializeObject(Result);

@@ -121,7 +121,7 @@ namespace CustomizedWCFLogic.ServiceFactory
             {
                 result.ErrorMsg = "对不起，您还没有开通邮箱！";
             }
-            else if (mapping.Password.ToLower() != oldPassword.ToLower())
+            else if (mapping.Password != oldPassword)
             {
                 result.ErrorMsg = "原密码不正确！";
             }
