@@ -97,7 +97,7 @@ namespace MailServer.Tests
                 Assert.Equal("1", Site.Sql("select count(*) from Inbox where MailGuid=@p0 and IsNew='false' and IsRead='true'", mail));
 
                 string bar = E.GetReadEmailToolBarHTML(P(u, "Folder=Inbox"), u, mail, Code(mail), 2, out contact);
-                foreach (string part in new[] { "Action=Reply", "Action=Forward", "DeleteEmail", "A_MailServer_PreverifySPLN.aspx", "RowIndex=1", "RowIndex=3", "GetReplyHistory" })
+                foreach (string part in new[] { "Action=Reply", "Action=Forward", "DeleteEmail", "PrintMail.aspx", "RowIndex=1", "RowIndex=3", "GetReplyHistory" })
                 {
                     Assert.Contains(part, bar);
                 }
@@ -113,7 +113,7 @@ namespace MailServer.Tests
                 string mail = Site.AddMail("Inbox", u, "a@x.test", "t@x.test", "PrintSubject");
                 string id = Site.Sql("update Inbox set Attachments='[1]' where MailGuid=@p0; select ID from Inbox where MailGuid=@p0", mail);
                 Site.Sql("insert into AllFilesAttachment (TableName, BusinessKey, fileurl, oldfilename) values ('Inbox', @p0, 'a.txt', 'file1.txt')", id);
-                System.Func<string, string> print = guid => Page("A_MailServer_PreverifySPLN.aspx", "MessageType=Inbox&MailGuid=" + guid + "&VerifyCode=" + Code(guid), null);
+                System.Func<string, string> print = guid => Page("PrintMail.aspx", "MessageType=Inbox&MailGuid=" + guid + "&VerifyCode=" + Code(guid), null);
                 string page = print(mail);
                 Assert.True(page.Contains("PrintSubject") && page.Contains("file1.txt"), page);
                 Assert.Contains("对不起，邮件记录不存在！", print(System.Guid.NewGuid().ToString()));

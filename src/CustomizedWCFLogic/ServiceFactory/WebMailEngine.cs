@@ -449,7 +449,7 @@ namespace CustomizedWCFLogic.ServiceFactory
             sb.Append(Btn(ButtonType.删除, "删除", Post("Action:'DeleteEmail',Folder:" + Js(WebMailEngineParameter.Folder) + ",MailGuidList:" + Js(MailGuid),
                 "location.href=" + Js("WebMail.aspx?" + ListQuery(WebMailEngineParameter)) + ";")));
             sb.Append(Btn(ButtonType.普通, "历史回复", "javascript:LoadViewDialog('" + AjaxURL + "',{Action:'GetReplyHistory',MailGuid:" + Js(MailGuid) + "})"));
-            sb.Append(Btn(ButtonType.打印, "打印", "javascript:window.open(" + Js("A_MailServer_PreverifySPLN.aspx?MessageType=" + table + "&MailGuid=" + Url(MailGuid)
+            sb.Append(Btn(ButtonType.打印, "打印", "javascript:window.open(" + Js("PrintMail.aspx?MessageType=" + table + "&MailGuid=" + Url(MailGuid)
                 + "&VerifyCode=" + ProjectSetting.BlindLink.GenerateViewMailVerifyCodeNotLogin(MailGuid)) + ")"));
             if (!Check.IsNull(previous))
             {
