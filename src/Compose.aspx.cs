@@ -32,13 +32,13 @@ namespace MailServer
                 _webmailengineparameter.Folder = "";
                 this.PageLeftMenu.WebMailEngineParameter = _webmailengineparameter;
 
-                string toobarStr = "";
-                AjaxResultModel _ajaxresult = CustomizedWCFLogic.ServiceFactory.ComposeClass.LoadComposePage(UserInfo, ref toobarStr, false);
+                string toolbarStr = "";
+                AjaxResultModel _ajaxresult = CustomizedWCFLogic.ServiceFactory.ComposeClass.LoadComposePage(UserInfo, ref toolbarStr, false);
 
                 StringBuilder _out = new StringBuilder();
                 if (_ajaxresult.IsSuccess)
                 {
-                    this.PageTopToolbarLiteral.Text = toobarStr;
+                    this.PageTopToolbarLiteral.Text = toolbarStr;
                     _out.Append(_ajaxresult.Result);
                 }
                 else

@@ -37,9 +37,9 @@ namespace MailServer
             }
             else
             {
-                bool IsOtherFolderMail = false;
+                bool IsAllImage = false;
 
-                string ContactHTML = "";
+                string BriefHTML = "";
                 CustomizedWCFLogic.ServiceFactory.WebMailEngine.WebMailEngineParameterClass wmep = new CustomizedWCFLogic.ServiceFactory.WebMailEngine.WebMailEngineParameterClass(PublicSetting.NullGuid, PublicFunctions.PublicFunctions.GetHttpContextRequestDictonary(FormActionEnum.Get));
                 wmep.Folder = MessageType;
 
@@ -49,20 +49,20 @@ namespace MailServer
                     Dictionary<string, string> MailDictionary = SqlDataFactoryClient.GetCellRowDictionary("select * from " + MessageType + " where MailGuid='" + MailGuid + "'", true);
                     if (MailDictionary.Count > 0)
                     {
-                        arm = CustomizedWCFLogic.ServiceFactory.WebMailEngine.DisplayEmail(wmep, null, MailGuid, VerifyCode, MailDictionary, new List<string>(), out ContactHTML, out IsOtherFolderMail, true);
+                        arm = CustomizedWCFLogic.ServiceFactory.WebMailEngine.DisplayEmail(wmep, null, MailGuid, VerifyCode, MailDictionary, new List<string>(), out BriefHTML, out IsAllImage, true);
                         if (arm.IsSuccess)
                         {
-                            Button.RoundButton CloseButtonClient = new PublicFunctions.Button.RoundButton(Button.RoundButtonTypeEnum.Print);
-                                    CloseButtonClient.Text = "打印邮件";
-                            CloseButtonClient.ClickEventSetting = "javascript:window.print()";
+                            Button.RoundButton PrintButtonClient = new PublicFunctions.Button.RoundButton(Button.RoundButtonTypeEnum.Print);
+                            PrintButtonClient.Text = "打印邮件";
+                            PrintButtonClient.ClickEventSetting = "javascript:window.print()";
 
-                            Button.RoundButton PrintButtonClient = new PublicFunctions.Button.RoundButton(Button.RoundButtonTypeEnum.Cancel);
-                                    PrintButtonClient.Text = "关闭窗口";
-                            PrintButtonClient.ClickEventSetting = "javascript:CloseWindow()";
+                            Button.RoundButton CloseButtonClient = new PublicFunctions.Button.RoundButton(Button.RoundButtonTypeEnum.Cancel);
+                            CloseButtonClient.Text = "关闭窗口";
+                            CloseButtonClient.ClickEventSetting = "javascript:CloseWindow()";
 
                             sb.Append("<div class='NoPrint PageDockBottomToolbarAlignLeft'>");
-                            sb.Append("<div class='FloatLeft'>" + CloseButtonClient.ToHTML() + "</div>");
                             sb.Append("<div class='FloatLeft'>" + PrintButtonClient.ToHTML() + "</div>");
+                            sb.Append("<div class='FloatLeft'>" + CloseButtonClient.ToHTML() + "</div>");
                             sb.Append("<div class='ClearFloat'></div>");
                             sb.Append("</div>");
 

@@ -28,11 +28,11 @@ namespace MailServer
             {
                 PageSetting();
 
-                long MailID = PublicFunctions.ConvertData.ConvertLong(PublicFunctions.PublicFunctions.GetClientData("RowIndex", FormActionEnum.Get, true));
+                long RowIndex = PublicFunctions.ConvertData.ConvertLong(PublicFunctions.PublicFunctions.GetClientData("RowIndex", FormActionEnum.Get, true));
                 string MailGuid = PublicFunctions.PublicFunctions.GetClientData("MailGuid", FormActionEnum.Get, true);
                 string VerifyCode = PublicFunctions.PublicFunctions.GetClientData("VerifyCode", FormActionEnum.Get, true);
 
-                if (Check.IsNull(MailGuid) || Check.IsNull(VerifyCode) || MailID < 0)
+                if (Check.IsNull(MailGuid) || Check.IsNull(VerifyCode) || RowIndex < 0)
                 {
                     MainContentLiteral.Text = "<div class='AlertMsgDIVNew'>必要参数缺失！</div>";
                 }
@@ -51,7 +51,7 @@ namespace MailServer
 
                     bool IsOtherFolderMail = false;
                     string ContactHTML = "";
-                    AjaxResultModel arm = CustomizedWCFLogic.ServiceFactory.WebMailEngine.ViewMail(wmep, this.UserInfo, MailGuid, VerifyCode, MailID, out ContactHTML, out IsOtherFolderMail, false, IsMailOnly);
+                    AjaxResultModel arm = CustomizedWCFLogic.ServiceFactory.WebMailEngine.ViewMail(wmep, this.UserInfo, MailGuid, VerifyCode, RowIndex, out ContactHTML, out IsOtherFolderMail, false, IsMailOnly);
 
                     if (IsOtherFolderMail)
                     {
@@ -63,7 +63,7 @@ namespace MailServer
                         StringBuilder ContentBuilder = new StringBuilder();
                         if (arm.IsSuccess)
                         {
-                            string ToolBarHTML = CustomizedWCFLogic.ServiceFactory.WebMailEngine.GetReadEmailToolBarHTML(wmep, this.UserInfo, MailGuid, VerifyCode, MailID, out ContactHTML);
+                            string ToolBarHTML = CustomizedWCFLogic.ServiceFactory.WebMailEngine.GetReadEmailToolBarHTML(wmep, this.UserInfo, MailGuid, VerifyCode, RowIndex, out ContactHTML);
                     PageTopToolbarLiteral.Text = ToolBarHTML;
 
                     ContentBuilder.Append(arm.Result);

@@ -27,12 +27,12 @@ namespace MailServer
                 PageSetting();
 
                 AjaxResultModel arm = new AjaxResultModel();
-                PublicFunctions.MailServer.Accounts.AccountClass dabAccount = MailServerInterface.GetAccountClass(this.UserInfo.UserGuid, out arm);
+                PublicFunctions.MailServer.Accounts.AccountClass mailAccount = MailServerInterface.GetAccountClass(this.UserInfo.UserGuid, out arm);
 
-                if (dabAccount != null)
+                if (mailAccount != null)
                 {
                     //加载页面
-                    arm = CustomizedWCFLogic.ServiceFactory.SettingClass.LoadSettingPage(dabAccount, this.UserInfo);
+                    arm = CustomizedWCFLogic.ServiceFactory.SettingClass.LoadSettingPage(mailAccount, this.UserInfo);
 
                     #region 返回执行结果
                     if (arm.IsSuccess)

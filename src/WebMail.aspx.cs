@@ -43,12 +43,12 @@ namespace MailServer
 
 
                 PageSetting();
-                CustomizedWCFLogic.ServiceFactory.WebMailEngine.WebMailEngineParameterClass WebMailEngine = new CustomizedWCFLogic.ServiceFactory.WebMailEngine.WebMailEngineParameterClass(this.UserInfo.UserGuid, PublicFunctions.PublicFunctions.GetHttpContextRequestDictonary());
+                CustomizedWCFLogic.ServiceFactory.WebMailEngine.WebMailEngineParameterClass WebMailEngineParameter = new CustomizedWCFLogic.ServiceFactory.WebMailEngine.WebMailEngineParameterClass(this.UserInfo.UserGuid, PublicFunctions.PublicFunctions.GetHttpContextRequestDictonary());
                 this.PageLeftMenu.CheckUserObject = this.CheckUserObject;
                 this.PageLeftMenu.UserInfo = this.UserInfo;
-                this.PageLeftMenu.WebMailEngineParameter = WebMailEngine;
+                this.PageLeftMenu.WebMailEngineParameter = WebMailEngineParameter;
                 //右侧工具栏
-                string PageTopToolbarHTML = CustomizedWCFLogic.ServiceFactory.WebMailEngine.GetToolBarHTML(WebMailEngine, UserInfo);
+                string PageTopToolbarHTML = CustomizedWCFLogic.ServiceFactory.WebMailEngine.GetToolBarHTML(WebMailEngineParameter, UserInfo);
                 this.PageTopToolbarLiteral.Text = PageTopToolbarHTML;
 
 
@@ -58,14 +58,14 @@ namespace MailServer
                 string MainContentLiteralString = "";
                 try
                 {
-                    MainContentLiteralString = CustomizedWCFLogic.ServiceFactory.WebMailEngine.GetEmailList(WebMailEngine, UserInfo, out errmsg);
+                    MainContentLiteralString = CustomizedWCFLogic.ServiceFactory.WebMailEngine.GetEmailList(WebMailEngineParameter, UserInfo, out errmsg);
                 }
                 catch (Exception err)
                 {
                     MainContentLiteralString = err.Message;
                 }
                 resultmsg.Append(MainContentLiteralString);
-                resultmsg.Append("<script type=\"text/javascript\">var WebMailEngineParameter=" + PublicFunctions.Serializer.SerializeJSON(WebMailEngine) + ";DomReady(function(){WebMailClass.InitiateWebMailGrid();});</script>");
+                resultmsg.Append("<script type=\"text/javascript\">var WebMailEngineParameter=" + PublicFunctions.Serializer.SerializeJSON(WebMailEngineParameter) + ";DomReady(function(){WebMailClass.InitiateWebMailGrid();});</script>");
                 this.MainContentLiteral.Text = resultmsg.ToString();
             }
         }

@@ -74,7 +74,7 @@ namespace MailServer.Class
         /// </summary>
         public bool IsValidRequest(ref AjaxResultModel AjaxResultObject)
         {
-            bool _isavalidrequest = false;
+            bool _isvalidrequest = false;
 
             if (this.VerifyCode != GenerateVerifyCode())
             {
@@ -89,17 +89,17 @@ namespace MailServer.Class
                     this.UserMailServerAccountMappingObject = db.UserMailServerAccountMapping.Where(x => x.UserGuid == guid).FirstOrDefault();
                     if (this.UserMailServerAccountMappingObject == null)
                     {
-                        _isavalidrequest = false;
+                        _isvalidrequest = false;
                         AjaxResultObject.ErrorMsg = "用户对象为空（" + this.UserGuid + "）！";
                     }
                     else
                     {
-                        _isavalidrequest = true;
+                        _isvalidrequest = true;
                     }
                 }
             }
 
-            return _isavalidrequest;
+            return _isvalidrequest;
         }
 
 

@@ -33,7 +33,7 @@ namespace MailServer.Interface
             AjaxResultModel customerReturnInfo = new AjaxResultModel();
             HttpFileCollection uploadFilesCollection = System.Web.HttpContext.Current.Request.Files;
             List<string> attachmentidList = new List<string>();
-            for (int fileIndex = uploadFilesCollection.Count, uploadFilesCollectionIndex = 0; uploadFilesCollectionIndex < fileIndex; uploadFilesCollectionIndex++)
+            for (int fileCount = uploadFilesCollection.Count, uploadFilesCollectionIndex = 0; uploadFilesCollectionIndex < fileCount; uploadFilesCollectionIndex++)
             {
                 //从集合中获取一个文件实例
                 HttpPostedFile file = uploadFilesCollection[uploadFilesCollectionIndex];

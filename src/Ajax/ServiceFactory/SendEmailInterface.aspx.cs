@@ -10,7 +10,7 @@ namespace MailServer.Ajax.ServiceFactory
         {
             AjaxResultModel resultModel = new AjaxResultModel();
             //Request 的時間戳 Time Stamp
-            string timeTamp = Request.Form["TimeStamp"];
+            string timeStamp = Request.Form["TimeStamp"];
             //驗證碼
             string verifyCode = Request.Form["VerifyCode"];
             //使用者ID
@@ -31,7 +31,7 @@ namespace MailServer.Ajax.ServiceFactory
             {
                 resultModel.ErrorMsg = "必要参数缺失！";
             }
-            else if (SystemSettingClass.IsValidRequest(timeTamp, verifyCode, out resultModel))  //时间戳与验证码
+            else if (SystemSettingClass.IsValidRequest(timeStamp, verifyCode, out resultModel))  //时间戳与验证码
             {
                 //Important : 這裡的UserInfo不是真實使用者，只準備了Guid跟名稱
                 UserInfoModel UserInfo = new UserInfoModel()

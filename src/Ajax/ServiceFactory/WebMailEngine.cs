@@ -349,7 +349,7 @@ namespace MailServer.Ajax.ServiceFactory
                             }
                             else
                             {
-                                AjaxResultObject = WebMailEngineLogic.GetSing(Sign);
+                                AjaxResultObject = WebMailEngineLogic.GetSign(Sign);
                             }
                         }
                         catch (Exception ex)
@@ -462,7 +462,7 @@ namespace MailServer.Ajax.ServiceFactory
                     {
                         try
                         {
-                            string FieldPath =  PublicFunctions.PublicFunctions.GetClientData("WebsiteBaseURL", FormActionEnum.Both, false);
+                            string WebsiteBaseURL =  PublicFunctions.PublicFunctions.GetClientData("WebsiteBaseURL", FormActionEnum.Both, false);
                             string ID = PublicFunctions.PublicFunctions.GetClientData("Guid", FormActionEnum.Both, false);
 
                             StringBuilder sb2 = new StringBuilder();
@@ -492,7 +492,7 @@ namespace MailServer.Ajax.ServiceFactory
 
 
                                     filepath = string.Format("/SystemFrameWorkV3/UploadFiles/{0}.{1}", FileAddName, NameHZ);
-                                    indexPath = string.Format("{2}/UploadFiles/{0}.{1}", FileAddName, NameHZ, FieldPath);
+                                    indexPath = string.Format("{2}/UploadFiles/{0}.{1}", FileAddName, NameHZ, WebsiteBaseURL);
                                     file.SaveAs(System.Web.HttpContext.Current.Server.MapPath(filepath)); //在指定路径创建文件
                                     sb2.Append(indexPath);
                                     htmlSB.Append(@"<div><a href=""" + indexPath + @""" data-guid=""" + ID + @""">" + FileName + @"</a></div>");
@@ -503,7 +503,7 @@ namespace MailServer.Ajax.ServiceFactory
                                     ResultObj.Name = FileName;
                                     ResultObj.Size = Size.ToString();
                                     ResultObj.UrlHtml = htmlSB.ToString();
-                                    ResultObj.RelativeUrl = string.Format("UploadFiles/{0}.{1}", FileAddName, NameHZ, FieldPath);
+                                    ResultObj.RelativeUrl = string.Format("UploadFiles/{0}.{1}", FileAddName, NameHZ, WebsiteBaseURL);
                                     ResultObj.Suffix = NameHZ;
                                     Result.Add(ResultObj);          
                                 }

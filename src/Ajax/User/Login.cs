@@ -63,13 +63,13 @@ namespace MailServer.Ajax.User
 
           
 
-            string url1 = PublicFunctions.PublicFunctions.GetDomainName();
+            string requestDomainName = PublicFunctions.PublicFunctions.GetDomainName();
             string domainName = "";
-            foreach (var key in PublicFunctions.PublicSetting.MailServerDomainDictionary.Values)
+            foreach (var domain in PublicFunctions.PublicSetting.MailServerDomainDictionary.Values)
             {
-                if (key.DomainName == url1)
+                if (domain.DomainName == requestDomainName)
                 {
-                    domainName = url1;
+                    domainName = requestDomainName;
                 }
             }
             if (!Check.IsNull(domainName))

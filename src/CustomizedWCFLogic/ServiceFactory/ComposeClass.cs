@@ -275,7 +275,7 @@ namespace CustomizedWCFLogic.ServiceFactory
             {
                 signature = db.GetCellFieldValue("Signature", "select Signature from MailUserSetting where UserGuid=@UserGuid", new Dictionary<string, object> { { "@UserGuid", UserGuid } });
             }
-            return Check.IsNull(signature) ? "" : GetSing(signature).Result;
+            return Check.IsNull(signature) ? "" : GetSign(signature).Result;
         }
 
         /// <summary>

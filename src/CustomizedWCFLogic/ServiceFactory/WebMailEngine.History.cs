@@ -179,7 +179,7 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// <summary>
         /// 签名内容转为HTML（编码后换行变为 &lt;br /&gt;）
         /// </summary>
-        public static AjaxResultModel GetSing(string Sign)
+        public static AjaxResultModel GetSign(string Sign)
         {
             return new AjaxResultModel
             {
