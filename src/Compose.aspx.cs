@@ -60,7 +60,7 @@ namespace MailServer
             webcontentmasterpageparameter.NeedCheckUserIsLoggin = true;
             webcontentmasterpageparameter.MetaContentObject = new MetaContentClass("写信 - 最好用的企业邮箱", "", "");
 
-            MailServer.MasterPage.MasterPage _masterpage = ((MailServer.MasterPage.MasterPage)(this.Master));
+            MailServer.MasterPage.MasterPage _masterpage = (MailServer.MasterPage.MasterPage)this.Master;
             _masterpage.WebContentMasterPageParameter = webcontentmasterpageparameter;
             _masterpage.PageHeaderMenuCategory = CustomizedWCFLogic.ProjectSetting.PageHeaderMenuCategoryEnum.Email;
         }

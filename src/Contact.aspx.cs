@@ -47,8 +47,7 @@ namespace MailServer
                 bool hasManagePermission = MailContactCategoryID == 0;
                 //验证权限
                 bool hasPermissionToView = MailContactCategoryID == 0
-                    ? true
-                    : ContactClass.MailContactCategoryClass.HasPermission(UserInfo.UserGuid, MailContactCategoryID, ref hasAdminPermission, ref hasManagePermission);
+                    || ContactClass.MailContactCategoryClass.HasPermission(UserInfo.UserGuid, MailContactCategoryID, ref hasAdminPermission, ref hasManagePermission);
                 if (hasPermissionToView)
                 {
                     //联系人工具栏

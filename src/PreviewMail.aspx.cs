@@ -81,7 +81,7 @@ namespace MailServer
 
                 //出邮件内容
                 bool IsAllImage = false;
-                AjaxResultModel tmpAjaxResult = WebMailEngine.DisplayEmail(tmpWebMailEngineParameter, null, "", "", StateObject, new List<string> { }, out TheBriefHTML, out IsAllImage, true);
+                AjaxResultModel tmpAjaxResult = WebMailEngine.DisplayEmail(tmpWebMailEngineParameter, null, "", "", StateObject, new List<string>(), out TheBriefHTML, out IsAllImage, true);
                 if (tmpAjaxResult.IsSuccess)
                 {
                     RoundButton tmpPrintRoundButton = new RoundButton(RoundButtonTypeEnum.打印) { Text = "打印邮件", ClickEventSetting = "javascript:window.print()" };
@@ -109,7 +109,7 @@ namespace MailServer
             }
             catch (Exception ex)
             {
-                MainContentDIV.InnerHtml = "<div class='Padding10'><div class='AlertMsgDIVNew'>" + ex.Message.ToString() + "</div></div>";
+                MainContentDIV.InnerHtml = "<div class='Padding10'><div class='AlertMsgDIVNew'>" + ex.Message + "</div></div>";
             }
         }
 

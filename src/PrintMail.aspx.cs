@@ -101,7 +101,7 @@ namespace MailServer
             wcmpp.NeedCheckUserIsLoggin = false;
             wcmpp.MetaContentObject = new MetaContentClass("打印邮件 - 最好用的企业邮箱", "", "");
 
-            MailServer.MasterPage.BlankMasterPage mp = ((MailServer.MasterPage.BlankMasterPage)this.Master);
+            MailServer.MasterPage.BlankMasterPage mp = (MailServer.MasterPage.BlankMasterPage)this.Master;
             mp.WebContentMasterPageParameter = wcmpp;
         }
         #endregion

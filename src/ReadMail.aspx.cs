@@ -64,21 +64,21 @@ namespace MailServer
                         if (arm.IsSuccess)
                         {
                             string ToolBarHTML = CustomizedWCFLogic.ServiceFactory.WebMailEngine.GetReadEmailToolBarHTML(wmep, this.UserInfo, MailGuid, VerifyCode, RowIndex, out ContactHTML);
-                    PageTopToolbarLiteral.Text = ToolBarHTML;
+                            PageTopToolbarLiteral.Text = ToolBarHTML;
 
-                    ContentBuilder.Append(arm.Result);
+                            ContentBuilder.Append(arm.Result);
 
 
                             ContentBuilder.Append("<script type=\"text/javascript\">var WebMailEngineParameter=" + PublicFunctions.Serializer.SerializeJSON(wmep) + ";DomReady(function(){WebMailClass.BlindWindowResizeEvent(120);});" + arm.Script + "</script>");
-                }
-                else
-                {
+                        }
+                        else
+                        {
                             ContentBuilder.Append("<div class='AlertMsgDIVNew'>" + arm.ErrorMsg + "</div>");
-                }
+                        }
 
-                MainContentLiteral.Text = ContentBuilder.ToString();
-            }
-        }
+                        MainContentLiteral.Text = ContentBuilder.ToString();
+                    }
+                }
             }
         }
 
@@ -93,7 +93,7 @@ namespace MailServer
             wcmpp.NeedCheckUserIsLoggin = true;
             wcmpp.MetaContentObject = new MetaContentClass("查看邮件 - 最好用的企业邮箱", "", "");
 
-            MailServer.MasterPage.MasterPage mp = ((MasterPage.MasterPage)this.Master);
+            MailServer.MasterPage.MasterPage mp = (MasterPage.MasterPage)this.Master;
             mp.WebContentMasterPageParameter = wcmpp;
             mp.PageHeaderMenuCategory = CustomizedWCFLogic.ProjectSetting.PageHeaderMenuCategoryEnum.Mail;
         }

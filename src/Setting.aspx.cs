@@ -67,7 +67,7 @@ namespace MailServer
             wcmpp.NeedCheckUserIsLoggin = true;
             wcmpp.MetaContentObject = new MetaContentClass("设置 - 最好用的企业邮箱", "", "");
 
-            MailServer.MasterPage.MasterPage mp = ((MasterPage.MasterPage)this.Master);
+            MailServer.MasterPage.MasterPage mp = (MasterPage.MasterPage)this.Master;
             mp.WebContentMasterPageParameter = wcmpp;
             mp.PageHeaderMenuCategory = CustomizedWCFLogic.ProjectSetting.PageHeaderMenuCategoryEnum.More;
         }

@@ -37,7 +37,6 @@ namespace MailServer.Interface
             {
                 //从集合中获取一个文件实例
                 HttpPostedFile file = uploadFilesCollection[uploadFilesCollectionIndex];
-                string fileName = file.FileName;
                 int fileSize = file.ContentLength;
                 string oldfileName = file.FileName;
                 string[] arrayStr = oldfileName.Split('.');
@@ -47,17 +46,12 @@ namespace MailServer.Interface
                     fileSuffix = "." + arrayStr.Last();
                 }
                 string[] arrayStrFile = file.FileName.Split('\\');
-                string fileNameStr = "";
-                fileNameStr = arrayStrFile.Last();
+                string fileNameStr = arrayStrFile.Last();
                 string date = DateTime.Now.ToString("yyyyMMdd");
                 string strFileNewName = RemoveAllSymbol(fileNameStr.Split('.').First()) + "-" + date + "-" + Guid.NewGuid().ToString("N") + fileSuffix;
                 if (file.FileName != null)
                 {
-                    string saveFolder =
-                        new[]
-                            {
-                                "UserUploadFiles/" + DateTime.Now.Year +"/" + DateTime.Now.Month +"/"+ subSystemCode+"/" + fileSaveFolder + "/"
-                            }[0];
+                    string saveFolder = "UserUploadFiles/" + DateTime.Now.Year +"/" + DateTime.Now.Month +"/"+ subSystemCode+"/" + fileSaveFolder + "/";
                     string saveFolderPath = PublicFunctions.PublicSetting.SystemFrameWorkPhysicalPath + "/" + saveFolder;
                     string uploadRootFullPath = System.IO.Path.GetFullPath(PublicFunctions.PublicSetting.SystemFrameWorkPhysicalPath + "/UserUploadFiles/");
                     string saveFileFullPath = System.IO.Path.GetFullPath(saveFolderPath + strFileNewName);
@@ -109,7 +103,7 @@ namespace MailServer.Interface
             //回调函数名只能是（可带点号的）标识符，表单ID按脚本字符串编码
             if (Regex.IsMatch(callBack ?? "", @"^[A-Za-z_$][\w$]*(\.[A-Za-z_$][\w$]*)*$"))
             {
-                Response.Write("<script>window.parent." + callBack + "('" + HttpUtility.JavaScriptStringEncode(formID) + "'," + customerReturnInfo.ToString() + ")" + "</script>");
+                Response.Write("<script>window.parent." + callBack + "('" + HttpUtility.JavaScriptStringEncode(formID) + "'," + customerReturnInfo.ToString() + ")</script>");
             }
 
         }

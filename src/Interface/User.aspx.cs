@@ -19,7 +19,7 @@ namespace MailServer.Interface
         {
             MailUserInterfaceClass tmpOperation = new MailUserInterfaceClass();
 
-            AjaxResultModel tmpResult = new AjaxResultModel() { };
+            AjaxResultModel tmpResult = new AjaxResultModel();
             if (tmpOperation.Action == ActionEnum.AddUser)
             {
                 tmpResult = tmpOperation.AddUser();

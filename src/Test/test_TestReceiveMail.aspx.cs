@@ -21,9 +21,6 @@ namespace MailServer.Test
         protected void Page_Load(object sender, EventArgs e)
         {
             bool EnableSSL = true;
-            EnableSSL = true;
-
-            EnableSSL = true;
         }
     }
 }

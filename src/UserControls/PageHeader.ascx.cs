@@ -76,9 +76,9 @@ namespace MailServer.UserControls
                 CustomizedWCFLogic.ProjectSetting.UserMailServerRoleEnum UserMailServerRole = CustomizedWCFLogic.ProjectSetting.GetUserMailServerRole(UserInfo.UserGuid);
 
                 StringBuilder sb = new StringBuilder();
-                System.Collections.Generic.List<CustomizedWCFLogic.ProjectSetting.PageHeaderMenuCategoryEnum> PageHeaderMenuCategoryList = CustomizedWCFLogic.ProjectSetting.GetPermissionPageHeaderMenuCategoryList(UserInfo.UserGuid);
+                List<CustomizedWCFLogic.ProjectSetting.PageHeaderMenuCategoryEnum> PageHeaderMenuCategoryList = CustomizedWCFLogic.ProjectSetting.GetPermissionPageHeaderMenuCategoryList(UserInfo.UserGuid);
 
-                foreach (System.Collections.Generic.KeyValuePair<CustomizedWCFLogic.ProjectSetting.PageHeaderMenuCategoryEnum, string> keyValue in CustomizedWCFLogic.ProjectSetting.PageHeaderMenuCategoryDictionary)
+                foreach (KeyValuePair<CustomizedWCFLogic.ProjectSetting.PageHeaderMenuCategoryEnum, string> keyValue in CustomizedWCFLogic.ProjectSetting.PageHeaderMenuCategoryDictionary)
                 {
                     if (PageHeaderMenuCategoryList.Contains(keyValue.Key))
                     {

@@ -416,7 +416,7 @@ namespace MailServer.WebService
                         Dictionary<string, string> EmailModel = conn.GetCellRowDictionary("select * from Inbox where MailGuid='" + EscapeSqlValue(RelatedMailGuid) + "' and IsValid='true' and UserGuid='" + EscapeSqlValue(SenderUserGuid) + "'");
                         if (EmailModel.Count > 0)
                         {
-                            HTMLBody += CustomizedWCFLogic.ServiceFactory.ComposeClass.GetReplyForwardMailHTML(SenderUserGuid, Enum.GetName(typeof(MessageTypeEnum), MessageTypeEnum.Inbox), EmailModel, true);
+                            HTMLBody += CustomizedWCFLogic.ServiceFactory.ComposeClass.GetReplyForwardMailHTML(SenderUserGuid, MessageTypeEnum.Inbox.ToString(), EmailModel, true);
                         }
                     }
                 }

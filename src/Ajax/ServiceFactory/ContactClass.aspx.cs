@@ -21,37 +21,37 @@ namespace MailServer.Ajax.ServiceFactory
                 {
                     if (action == "LoadMailContactCategoryAdminPage")
                     {
-                        System.Boolean isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
+                        bool isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
                         resultModel = MailContactCategoryClass.LoadMailContactCategoryAdminPage(this.UserInfo, isPublic);
                     }
                     else if (action == "LoadMailContactCategoryAddNewPage")
                     {
-                        System.Boolean isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
+                        bool isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
                         resultModel = MailContactCategoryClass.Load_AddNew_Page(this.UserInfo, isPublic);
                     }
                     else if (action == "MailContactCategoryAddNewEvent")
                     {
-                        System.Boolean isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
+                        bool isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
                         resultModel = MailContactCategoryClass.AddNewEvent(this.UserInfo, isPublic);
                     }
                     else if (action == "LoadMailContactCategoryEditPage")
                     {
-                        System.Boolean isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
+                        bool isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
                         resultModel = MailContactCategoryClass.Load_Edit_Page(this.UserInfo, isPublic);
                     }
                     else if (action == "MailContactCategoryEditEvent")
                     {
-                        System.Boolean isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
+                        bool isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
                         resultModel = MailContactCategoryClass.EditEvent(this.UserInfo, isPublic);
                     }
                     else if (action == "MailContactCategoryDeleteEvent")
                     {
-                        System.Boolean isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
+                        bool isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
                         resultModel = MailContactCategoryClass.DeleteEvent(this.UserInfo, isPublic);
                     }
                     else if (action == "MailContactCategoryClearEvent")
                     {
-                        System.Boolean isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
+                        bool isPublic = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("IsPublic", FormActionEnum.Request_Form_or_QueryString, true));
                         resultModel = MailContactCategoryClass.ClearEvent(this.UserInfo, isPublic);
                     }
                     else if (action == "LoadPageLeftMenu")

@@ -10,7 +10,7 @@ namespace MailServer.Ajax.ServiceFactory
         {
             AjaxResultModel ajaxResultModel = new AjaxResultModel();
             string uniqueKey = PublicFunctions.PublicFunctions.GetClientData("UniqueKey", FormActionEnum.Request_QueryString, true);
-            Dictionary<String, String> getPostDictionary = PublicFunctions.PublicFunctions.GetHttpContextRequestDictonary(FormActionEnum.Request_Form_or_QueryString);
+            Dictionary<string, string> getPostDictionary = PublicFunctions.PublicFunctions.GetHttpContextRequestDictonary(FormActionEnum.Request_Form_or_QueryString);
             if (!Check.IsNull(uniqueKey) && getPostDictionary.Count > 0)
             {
                 ajaxResultModel.Result = PublicFunctions.StateObjectClass.Set<Dictionary<string, string>>(uniqueKey, getPostDictionary).ToString();

@@ -473,15 +473,13 @@ namespace MailServer.Ajax.ServiceFactory
                                 {
                                     StringBuilder htmlSB = new StringBuilder();
                                     HttpPostedFile file = Request.Files[i]; //获取上传文件
-                                    if (Check.IsNull(file)) { return; ; }
+                                    if (Check.IsNull(file)) { return; }
                                     string[] trueFileName = file.FileName.Split('*');
-                                    string FileName = trueFileName[0].ToString();//获取真实文件名 
+                                    string FileName = trueFileName[0];//获取真实文件名 
                                     string NameHZ = FileName.Substring(FileName.LastIndexOf(".") + 1).ToLower();//扩展名      
                                     if (SystemSettingClass.IsServerExecutableFile(NameHZ)) { throw new Exception("不允许上传此类型的文件！"); }
                                     int Size = file.ContentLength;//文件大小
                                     string FileAddName = DateTime.Now.ToString("yyyyMMddHHmmssffff") + FileName.Split('.')[0];
-                                    string filepath = string.Empty;
-                                    string indexPath = string.Empty;
 
                                 
                                     if (!Directory.Exists(HttpContext.Current.Server.MapPath("~/UploadFiles")))
@@ -491,8 +489,8 @@ namespace MailServer.Ajax.ServiceFactory
                                     }
 
 
-                                    filepath = string.Format("/SystemFrameWorkV3/UploadFiles/{0}.{1}", FileAddName, NameHZ);
-                                    indexPath = string.Format("{2}/UploadFiles/{0}.{1}", FileAddName, NameHZ, WebsiteBaseURL);
+                                    string filepath = string.Format("/SystemFrameWorkV3/UploadFiles/{0}.{1}", FileAddName, NameHZ);
+                                    string indexPath = string.Format("{2}/UploadFiles/{0}.{1}", FileAddName, NameHZ, WebsiteBaseURL);
                                     file.SaveAs(System.Web.HttpContext.Current.Server.MapPath(filepath)); //在指定路径创建文件
                                     sb2.Append(indexPath);
                                     htmlSB.Append(@"<div><a href=""" + indexPath + @""" data-guid=""" + ID + @""">" + FileName + @"</a></div>");
@@ -626,8 +624,7 @@ namespace MailServer.Ajax.ServiceFactory
         {
             string path = System.AppDomain.CurrentDomain.BaseDirectory + "\\错误日志.txt";
             FileStream stream = new FileStream(path, System.IO.FileMode.Append);
-            StreamWriter writer = null;
-            writer = new StreamWriter(stream);
+            StreamWriter writer = new StreamWriter(stream);
             writer.WriteLine("======================================");
             writer.WriteLine(str);
             writer.Close();

@@ -18,15 +18,7 @@ namespace MailServer.Ajax.User
             bool RemoveUserFromOnlineList = ConvertData.ConvertToBool(PublicFunctions.PublicFunctions.GetClientData("RemoveUserFromOnlineList", FormActionEnum.Both, true));
 
 
-            if (RemoveUserFromOnlineList)
-            {
-
-                try
-                {
-                }
-                catch { }
-            }
-            else
+            if (!RemoveUserFromOnlineList)
             {
                 string ClientSocketIP = PublicFunctions.PublicFunctions.GetClientData("ClientSocketIP", FormActionEnum.Form, true);
 
@@ -43,12 +35,6 @@ namespace MailServer.Ajax.User
                     string Key = CookieList[i];
                     PublicFunctions.Cookie.ClearCookie(Key);
                 }
-
-                try
-                {
-                }
-                catch { }
-
             }
             AjaxResultModel AjaxResultObject = new AjaxResultModel();
             AjaxResultObject.IsSuccess = true;
