@@ -1,7 +1,7 @@
 namespace MailServer
 {
     /// <summary>
-    /// Mate属性封装
+    /// Meta属性封装
     /// </summary>
     public class MetaContentClass
     {
