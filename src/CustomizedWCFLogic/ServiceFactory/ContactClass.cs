@@ -70,7 +70,6 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// <summary>Ajax 地址（处理页面从查询字符串读取 Action）与数据的开头</summary>
         private static string Url(string Action) => "'" + AjaxURL + "?Action=" + Action + "',{";
         private static string Link(string Text, string Href) => "<a href=\"" + Html(Href) + "\">" + Text + "</a> ";
-        private static string Button(RoundButtonTypeEnum Type, string Text, string Click) => new RoundButton(Type) { Text = Text, ClickEventSetting = Click }.ToHTML();
         private static string Pub(bool IsPublic) => "IsPublic:" + IsPublic.ToString().ToLower();
 
         /// <summary>联系人或联系组（IsCategory）的对话框表单，编辑时带隐藏的 ID，保存时提交 Action 与 Extra</summary>
@@ -83,8 +82,8 @@ namespace CustomizedWCFLogic.ServiceFactory
                 sb.Append("<tr><th>" + labels[i] + "</th><td><input type='text' name='" + fields[i] + "' value=\"" + Html(Row?[fields[i]]) + "\" /></td></tr>");
             }
             sb.Append("</table>" + (Row == null ? "" : "<input type='hidden' name='ID' value=\"" + Html(Row["ID"]) + "\" />") + "<div class='DialogButtons'>"
-                + Button(RoundButtonTypeEnum.保存, "保存", "javascript:PostDialogForm(" + Url(Action) + Extra + Reload + ";")
-                + Button(RoundButtonTypeEnum.Cancel, "取消", "javascript:CloseDialog();") + "</div>");
+                + Btn(RoundButtonTypeEnum.保存, "保存", "javascript:PostDialogForm(" + Url(Action) + Extra + Reload + ";")
+                + Btn(RoundButtonTypeEnum.Cancel, "取消", "javascript:CloseDialog();") + "</div>");
             return Done(sb.ToString());
         }
 
@@ -123,16 +122,16 @@ namespace CustomizedWCFLogic.ServiceFactory
                 + "</script><div class='PageTopToolbar'>");
             if (HasManagePermission)
             {
-                sb.Append(Button(RoundButtonTypeEnum.新建, "新建联系人", Load("LoadMailContactAddNewPage", "")) + Button(RoundButtonTypeEnum.删除, "删除", "javascript:ContactBulk('MailContactBulkDeleteEvent','确定删除吗？');"));
+                sb.Append(Btn(RoundButtonTypeEnum.新建, "新建联系人", Load("LoadMailContactAddNewPage", "")) + Btn(RoundButtonTypeEnum.删除, "删除", "javascript:ContactBulk('MailContactBulkDeleteEvent','确定删除吗？');"));
                 DataTable table = Table("select ID, CategoryName from MailContactCategory where UserGuid=@U and ID<>@C order by ID", "@U", UserInfo.UserGuid, "@C", MailContactCategoryID);
                 if (table.Rows.Count > 0)
                 {
                     sb.Append("<select id='ContactTarget'>" + string.Concat(table.Rows.Cast<DataRow>().Select(r => "<option value='" + r["ID"] + "'>" + Html(r["CategoryName"].ToString()) + "</option>"))
-                        + "</select>" + Button(RoundButtonTypeEnum.普通, "移动到", "javascript:ContactBulk('MoveFolder');") + Button(RoundButtonTypeEnum.普通, "复制到", "javascript:ContactBulk('CopyFolder');"));
+                        + "</select>" + Btn(RoundButtonTypeEnum.普通, "移动到", "javascript:ContactBulk('MoveFolder');") + Btn(RoundButtonTypeEnum.普通, "复制到", "javascript:ContactBulk('CopyFolder');"));
                 }
-                sb.Append(MailContactCategoryID > 0 ? Button(RoundButtonTypeEnum.删除, "从联系组移除", "javascript:ContactBulk('DeleteFromContactCategory','确定移除吗？');") : "");
+                sb.Append(MailContactCategoryID > 0 ? Btn(RoundButtonTypeEnum.删除, "从联系组移除", "javascript:ContactBulk('DeleteFromContactCategory','确定移除吗？');") : "");
             }
-            return sb.Append(Button(RoundButtonTypeEnum.普通, "导出Excel", "javascript:ContactExport();") + "</div>").ToString();
+            return sb.Append(Btn(RoundButtonTypeEnum.普通, "导出Excel", "javascript:ContactExport();") + "</div>").ToString();
         }
 
         /// <summary>联系人列表：联系组的，或本人的全部（未分组）联系人</summary>
@@ -184,8 +183,8 @@ namespace CustomizedWCFLogic.ServiceFactory
                     sb.Append("<tr><td>" + Html(row["CategoryName"].ToString()) + "</td><td>" + Link("编辑", Load("LoadMailContactCategoryEditPage", extra)) + Link("删除", Confirm("MailContactCategoryDeleteEvent", extra, "确定删除吗？"))
                         + Link("清空", Confirm("MailContactCategoryClearEvent", extra + ",VerifyCode:'" + GetVerifyCode(UserInfo.UserGuid, Convert.ToInt64(row["ID"])) + "'", "确定清空吗？")) + "</td></tr>");
                 }
-                return Done(sb.Append("</table><div class='DialogButtons'>" + Button(RoundButtonTypeEnum.新建, "新建", Load("LoadMailContactCategoryAddNewPage", Pub(IsPublic)))
-                    + Button(RoundButtonTypeEnum.关闭, "关闭", "javascript:CloseDialog();") + "</div>").ToString());
+                return Done(sb.Append("</table><div class='DialogButtons'>" + Btn(RoundButtonTypeEnum.新建, "新建", Load("LoadMailContactCategoryAddNewPage", Pub(IsPublic)))
+                    + Btn(RoundButtonTypeEnum.关闭, "关闭", "javascript:CloseDialog();") + "</div>").ToString());
             }
 
             /// <summary>新建联系组页面</summary>

@@ -239,7 +239,7 @@ namespace CustomizedWCFLogic.ServiceFactory
         /// <summary>
         /// 按钮 HTML
         /// </summary>
-        private static string Btn(ButtonType Type, string Text, string Click)
+        internal static string Btn(ButtonType Type, string Text, string Click)
         {
             return new PublicFunctions.Button.RoundButton(Type) { Text = Text, ClickEventSetting = Click }.ToHTML();
         }
